@@ -1,0 +1,9 @@
+namespace MelsaBex
+{
+	/// <summary>
+	/// Exposes the generated Android resource constants under the MelsaBex namespace.
+	/// </summary>
+	public class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant {
+
+	}
+}

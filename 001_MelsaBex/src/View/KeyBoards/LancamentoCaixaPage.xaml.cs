@@ -1,0 +1,33 @@
+using MelsaBex.ViewModel.KeyBoards;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace MelsaBex.View.KeyBoards
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LancamentoCaixaPage : FormsControls.Base.AnimationPage, IDisposable
+    {
+        public LancamentoCaixaPage()
+        {
+            InitializeComponent();
+            // Each page instance binds its keypad to a new view model.
+            BindingContext = new LancamentoCaixaViewModel();
+        }
+
+        ~LancamentoCaixaPage()
+        {
+            Dispose();
+            this.BindingContext = null;
+        }
+
+        /// <summary>
+        /// Only suppresses finalization; once this runs, the finalizer no longer clears
+        /// BindingContext.
+        /// </summary>
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+        }
+    }
+}
