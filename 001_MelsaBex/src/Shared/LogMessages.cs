@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Text;
-using MelsaBex.Model.ConfigModel;
+using static MelsaBex.Model.ConfigModel;
 using MelsaBex.Services;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.ApplicationModel;
@@ -40,7 +40,7 @@ namespace MelsaBex.Shared
         /// <summary>
         /// Builds an info log line with the caller's name, file and line.
         /// </summary>
-        public static void WriteInfo(string contextMessage,
+        public static Task WriteInfo(string contextMessage,
                             [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             // Backslashes are turned into slashes first, so a caller path written on Windows still
@@ -49,6 +49,7 @@ namespace MelsaBex.Shared
 
             // The line is built but not written anywhere in this method.
             var logString = $"[INFO] {caller} ({safeFileName}:{line}): {contextMessage}";
+            return Task.CompletedTask;
         }
 
         #region ERROR LOG ====> MAUI CONSOLE
@@ -56,7 +57,7 @@ namespace MelsaBex.Shared
         /// <summary>
         /// Builds a detailed error log with device and app context.
         /// </summary>
-        public static void WriteError(Exception ex, string message,
+        public static Task WriteError(this Exception ex, string message,
                             [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             // 1. Collect device and app context
@@ -87,11 +88,12 @@ namespace MelsaBex.Shared
 
             // The text is built but not written anywhere in this method.
             var logMessage = sb.ToString();
+            return Task.CompletedTask;
         }
 
         // Create a simple error log.
         // Use: WriteError("Cannot Find Model by Id");
-        public static void WriteError(string message, [CallerMemberName] string caller = "",
+        public static Task WriteError(string message, [CallerMemberName] string caller = "",
                              [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             // Wrap the message in an exception
@@ -99,6 +101,7 @@ namespace MelsaBex.Shared
             // The message is passed both as the context and as the exception text, so it shows up
             // in both lines of the log.
             WriteError(ex, message, caller, file, line);
+            return Task.CompletedTask;
         }
 
         #endregion
@@ -109,7 +112,7 @@ namespace MelsaBex.Shared
         /// <summary>
         /// Collects device and app context, attaches it to the exception and sends it to Crashlytics.
         /// </summary>
-        public static void ReportError(Exception ex, string contextMessage,
+        public static Task ReportError(this Exception ex, string contextMessage,
                                  [CallerMemberName] string caller = "", [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
 
@@ -211,11 +214,12 @@ namespace MelsaBex.Shared
 
             // RecordError is used to submit the exception log to Firebase
             CrossFirebaseCrashlytics.Current.RecordException(ex);
+            return Task.CompletedTask;
         }
 
         // Create a simple error log.
         // Use: ReportError("Cannot Find Model by Id");
-        public static void ReportError(string message, [CallerMemberName] string caller = "",
+        public static Task ReportError(string message, [CallerMemberName] string caller = "",
                              [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             // Wrap the message in an exception
@@ -223,6 +227,7 @@ namespace MelsaBex.Shared
             // The message becomes both the exception text and the context, the same as in
             // WriteError.
             ReportError(ex, message, caller, file, line);
+            return Task.CompletedTask;
         }
         #endregion
 
@@ -232,7 +237,7 @@ namespace MelsaBex.Shared
         /// Specialized method to log hardware printer failures natively to Android Studio 
         /// and safely to Firebase Crashlytics.
         /// </summary>
-        public static void ReportPrinterError(Exception ex,
+        public static void ReportPrinterError(this Exception ex,
             PrinterModelDevice printerModel,[CallerMemberName] string caller = "",
             [CallerFilePath] string file = "",[CallerLineNumber] int line = 0)
         {

@@ -15,7 +15,7 @@ namespace MelsaBex.Shared
 {
     class frame: IDisposable
     {
-        private LocalDatabaseAccess DAO;
+        private LocalDatabaseAccess DAO = new LocalDatabaseAccess();
         public static ConfigModel config = new ConfigModel().Get();
         protected Table table = new Table();
         private PuleTempStored poule = new PuleTempStored();

@@ -25,7 +25,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
 
     public string GetLastPoule()
     {
-        LogMessages.WriteInfo(Strings.DebugMessages.Process_Begin);
+        LogMessages.WriteInfo(Resources.Strings.DebugMessages.Process_Begin);
 
         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Last_poule.json");
         var json = File.Exists(path) ? File.ReadAllText(path) : "";
@@ -35,7 +35,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
 
     public void SavePoule(string jsonText)
     {
-        LogMessages.WriteInfo(Strings.DebugMessages.Process_Begin);
+        LogMessages.WriteInfo(Resources.Strings.DebugMessages.Process_Begin);
 
         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
             "Last_poule.json");
@@ -64,7 +64,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                 return;
             }
 
-            await Dialog.Update(Strings.DebugMessages.Dialog_VerifyVersion);
+            await Dialog.Update(Resources.Strings.DebugMessages.Dialog_VerifyVersion);
             await Task.Delay(100);
 
             var ret = IsLastVersionInstalled();
@@ -72,25 +72,25 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
             {
                 case "yes":
                     DependencyService.Get<MelsaBex.Services.IUserDialogs>()
-                        .SnackbarShow(Strings.DebugMessages.Dialog_UpdatedVersion);
+                        .SnackbarShow(Resources.Strings.DebugMessages.Dialog_UpdatedVersion);
                     Dialog.Dismiss();
                     break;
                 case "error":
                     DependencyService.Get<MelsaBex.Services.IUserDialogs>()
-                        .SnackbarShow(Strings.DebugMessages.Dialog_ConnectionError, Status: 3);
+                        .SnackbarShow(Resources.Strings.DebugMessages.Dialog_ConnectionError, Status: 3);
                     Dialog.Dismiss();
                     break;
                 case "no":
                     try
                     {
                         Dialog.Dismiss();
-                        await Dialog.Update(Strings.DebugMessages.Dialog_DownloadApp);
+                        await Dialog.Update(Resources.Strings.DebugMessages.Dialog_DownloadApp);
                         var MyApp = Android.App.Application.Context.ApplicationContext;
-                        var appBytes = await new HttpClient().GetAsync("https://updates.example/admaui.apk");
+                        var appBytes = await new HttpClient().GetAsync(Preferences.Get("UpdateBaseUrl", "https://updates.example/") + "admaui.apk");
                         var data = await appBytes.Content.ReadAsByteArrayAsync();
                         
                         Dialog.Dismiss();
-                        await Dialog.Update(Strings.DebugMessages.Dialog_Updating);
+                        await Dialog.Update(Resources.Strings.DebugMessages.Dialog_Updating);
                         await Task.Delay(100);
                         
                         var docsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
@@ -129,7 +129,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                     {
                         var MyApp = Android.App.Application.Context.ApplicationContext;
                         MyApp.StartActivity(new Intent(Android.Content.Intent.ActionViewDownloads).AddFlags(ActivityFlags.NewTask));
-                        LogMessages.WriteError(ex, Strings.DebugMessages.Error_UpdApp);
+                        LogMessages.WriteError(ex, Resources.Strings.DebugMessages.Error_UpdApp);
                     }
                     finally
                     {
@@ -147,7 +147,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
 
         try
         {
-            var server = "https://updates.example/";
+            var server = Preferences.Get("UpdateBaseUrl", "https://updates.example/");
             var timeOut = 5000;
             var lastVersionConfigFile = "config/last_version.xml";
             var httpWr = WebRequest.CreateHttp(server + lastVersionConfigFile);
@@ -174,7 +174,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
         }
         catch (Exception ex)
         {
-            LogMessages.WriteError(ex, Strings.DebugMessages.Error_UpdApp);
+            LogMessages.WriteError(ex, Resources.Strings.DebugMessages.Error_UpdApp);
             return "error";
         }
         finally

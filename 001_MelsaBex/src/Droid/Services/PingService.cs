@@ -21,7 +21,7 @@ public class PingService : IPingService
     /// <summary>
     /// Endereço usado como destino do ping.
     /// </summary>
-    private const string HostAddress = "8.8.8.8";
+    private readonly string HostAddress = Preferences.Get("PingAddress", "8.8.8.8");
 
     /// <inheritdoc />
     public event EventHandler<long> PingUpdated;

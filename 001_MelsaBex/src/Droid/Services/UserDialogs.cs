@@ -57,6 +57,15 @@ namespace MelsaBex.Droid.Services
             snackbar.Show();
         }
 
+        public void SnackbarShow(string message, MelsaBex.Audio.AnuncioType type) =>
+            SnackbarShow(message, type == MelsaBex.Audio.AnuncioType.Sucesso ? 1 : 3);
+
+        public void SnackbarShow(string message, AppearanceEnum appearance) =>
+            SnackbarShow(message, appearance == AppearanceEnum.Error ? 3 : 2);
+
+        public void SnackbarShow(string message, MelsaBex.Shared.Models.ToastPosition position, MelsaBex.Shared.Models.ToastDuration duration) =>
+            SnackbarShow(message);
+
         /// <summary>
         /// Deletes the whole app data directory on a worker thread; failures are logged and never
         /// reach the caller.

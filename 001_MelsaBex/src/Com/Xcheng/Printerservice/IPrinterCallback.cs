@@ -13,7 +13,7 @@ namespace Com.Xcheng.Printerservice
     /// IPrinterCallbackStub.AsInterface and invoke its methods on the concrete stub or on the
     /// proxy.
     /// </summary>
-    public interface IPrinterCallback : IInterface
+    public partial interface IPrinterCallback : IInterface
     {
     }
 

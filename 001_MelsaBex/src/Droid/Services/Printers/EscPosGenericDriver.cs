@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using MelsaBex.Model.ConfigModel;
+using static MelsaBex.Model.ConfigModel;
 using MelsaBex.Shared;
 using SkiaSharp;
 

@@ -7,7 +7,7 @@ using Android.Util;
 using Com.Xcheng.Printerservice;
 using Java.Lang;
 using Microsoft.Maui.ApplicationModel;
-using MelsaBex.Model.ConfigModel;
+using static MelsaBex.Model.ConfigModel;
 using MelsaBex.Shared;
 using Debug = System.Diagnostics.Debug;
 using Exception = System.Exception;

@@ -1,0 +1,55 @@
+using MelsaBex.Model;
+
+namespace MelsaBex.Config;
+
+/// <summary>
+/// The sale in progress: the ticket (Pule), the game being entered (Jogo) and the vale being entered (Vale).
+/// </summary>
+public class TempStored
+{
+    public PuleTempStored Pule { get; set; } = new PuleTempStored();
+    public JogoTempStored Jogo { get; set; }
+    public ValesTempStored Vale { get; set; }
+}
+
+/// <summary>A ticket: its games, and once sold the host's NSU and date.</summary>
+public class PuleTempStored
+{
+    public List<JogoTempStored> Jogos { get; set; } = new List<JogoTempStored>();
+    public string NSUHost { get; set; }
+    public string DataHora { get; set; }
+
+    public void ClearPule()
+    {
+        Jogos.Clear();
+        NSUHost = null;
+        DataHora = null;
+    }
+}
+
+/// <summary>One game of a ticket. Valor is in cents.</summary>
+public class JogoTempStored
+{
+    public int JogoId { get; set; }
+    public string JogoN { get; set; }
+    public ModalidadesModel Modalidade { get; set; }
+    public SpecialModModel SpecialMod { get; set; }
+    public string Colocacao { get; set; }
+    public EmdType Emd { get; set; }
+    public List<string> NumberOnGrid { get; set; } = new List<string>();
+    public int Valor { get; set; }
+    public List<ValesTempStored> Vales { get; set; } = new List<ValesTempStored>();
+}
+
+/// <summary>An add-on bet (vale) of a game. Valor is in cents.</summary>
+public class ValesTempStored
+{
+    public int JogoId { get; set; }
+    public int Valor { get; set; }
+    public EmdType Emd { get; set; }
+    public int ColIni { get; set; }
+    public int ColFin { get; set; }
+    public int ColExt { get; set; }
+    public string ValeColocacao { get; set; }
+    public ModalidadesModel ValeMod { get; set; }
+}

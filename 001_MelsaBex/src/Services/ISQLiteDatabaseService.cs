@@ -1,0 +1,6 @@
+namespace MelsaBex.Services;
+
+public interface ISQLiteDatabaseService
+{
+    string GetDatabasePath();
+}

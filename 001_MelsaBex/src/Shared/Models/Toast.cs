@@ -1,0 +1,11 @@
+namespace MelsaBex.Shared.Models;
+
+public enum ToastPosition
+{
+    Bottom
+}
+
+public enum ToastDuration
+{
+    Long
+}
