@@ -484,13 +484,13 @@ namespace MelsaBex.Shared
                     return false;
                 }
 
-                if (string.Compare(MessageRec.getFieldValue(3), MessageRec.getFieldValue(3).Length, processingCodeSend, processingCodeSend.Length, 2) != 0)
+                if (string.Compare(MessageRec.getFieldValue(3), 0, processingCodeSend, 0, 2) != 0)
                 {
                     LogMessages.WriteError("ProcessingCodeSend: " + processingCodeSend + " | ProcessingCodeRec: " + MessageRec.getFieldValue(3));
                     return false;
                 }
 
-                if (string.Compare(MessageRec.getFieldValue(11), MessageRec.getFieldValue(11).Length, MessageSend.getFieldValue(11), MessageSend.getFieldValue(11).Length, 2) != 0)
+                if (string.Compare(MessageRec.getFieldValue(11), 0, MessageSend.getFieldValue(11), 0, 2) != 0)
                 {
                     LogMessages.WriteError($"{Resources.Strings.DebugMessages.Error_BitSend} | BitSend: {MessageSend.getFieldValue(11)} | BitRec: {MessageRec.getFieldValue(11)}");
                     return false;
@@ -498,8 +498,8 @@ namespace MelsaBex.Shared
 
                 // For a terminal init (0800 with a code starting with 81), the terminal id and
                 // ident code are taken from the reply instead of being checked.
-                if (string.Compare(messageTypeSend, messageTypeSend.Length, "0800", "0800".Length, 4) == 0 &&
-                    string.Compare(processingCodeSend, processingCodeSend.Length, "81", "81".Length, 2) == 0)
+                if (string.Compare(messageTypeSend, 0, "0800", 0, 4) == 0 &&
+                    string.Compare(processingCodeSend, 0, "81", 0, 2) == 0)
                 {
                     terminalId = MessageRec.getFieldValue(41).TrimStart('0');
                     identCode = MessageRec.getFieldValue(42).TrimStart('0');
@@ -517,20 +517,20 @@ namespace MelsaBex.Shared
                 }
                 else
                 {
-                    if (string.Compare(MessageRec.getFieldValue(41), MessageRec.getFieldValue(41).Length, MessageSend.getFieldValue(41), MessageSend.getFieldValue(41).Length, 8) != 0)
+                    if (string.Compare(MessageRec.getFieldValue(41), 0, MessageSend.getFieldValue(41), 0, 8) != 0)
                     {
                         LogMessages.WriteError($"{Resources.Strings.DebugMessages.Error_BitSend} | BitSend: {MessageSend.getFieldValue(41)} | BitRec: {MessageRec.getFieldValue(41)}");
                         return false;
                     }
 
-                    if (string.Compare(MessageRec.getFieldValue(42), MessageRec.getFieldValue(42).Length, MessageSend.getFieldValue(42), MessageSend.getFieldValue(42).Length, 15) != 0)
+                    if (string.Compare(MessageRec.getFieldValue(42), 0, MessageSend.getFieldValue(42), 0, 15) != 0)
                     {
                         LogMessages.WriteError($"{Resources.Strings.DebugMessages.Error_BitSend} | BitSend: {MessageSend.getFieldValue(42)} | BitRec: {MessageRec.getFieldValue(42)}");
                         return false;
                     }
                 }
 
-                if (string.Compare(MessageRec.getFieldValue(43), MessageRec.getFieldValue(43).Length, MessageSend.getFieldValue(43), MessageSend.getFieldValue(43).Length, 10) != 0)
+                if (string.Compare(MessageRec.getFieldValue(43), 0, MessageSend.getFieldValue(43), 0, 10) != 0)
                 {
                     LogMessages.WriteError($"{Resources.Strings.DebugMessages.Error_BitSend} | BitSend: {MessageSend.getFieldValue(43)} | BitRec: {MessageRec.getFieldValue(43)}");
                     return false;

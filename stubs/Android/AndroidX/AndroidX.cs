@@ -5,7 +5,6 @@ namespace AndroidX.AppCompat.App
     {
         public const int ModeNightFollowSystem = -1;
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
         public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
     }
 }

@@ -12,23 +12,25 @@ namespace Android.App
         /// <summary>What the screen shows for this dialog.</summary>
         protected internal ShownDialog Shown { get; } = new();
 
-        public Dialog(Context context) { Context = context; Window = new Window(context); }
+        public Dialog(Context context)
+        {
+            Context = context;
+            Window = new Window(context);
+            Shown.Cancel = Dismiss;
+        }
         public Context Context { get; }
         public Window Window { get; }
         public bool IsShowing { get; private set; }
-        public bool Cancelable { get; private set; } = true;
 
         public bool RequestWindowFeature(int featureId) => true;
-        public void SetCancelable(bool flag) => Cancelable = flag;
-        public void SetCanceledOnTouchOutside(bool cancel) { if (cancel) Cancelable = true; }
+        public void SetCancelable(bool flag) => Shown.Cancel = flag ? Dismiss : null;
+        /// <summary>As on Android, true also makes the dialog cancelable.</summary>
+        public void SetCanceledOnTouchOutside(bool cancel) { if (cancel) Shown.Cancel = Dismiss; }
 
-        public void SetContentView(View view)
-        {
-            Window.DecorView.Element = view?.Element;
-            Shown.Content = view?.Element;
-        }
+        /// <summary>The MAUI element behind the view becomes the dialog's content.</summary>
+        public void SetContentView(View view) => Shown.Content = view?.Element;
 
-        public virtual void Show() { IsShowing = true; Device.Open(Shown); }
+        public void Show() { IsShowing = true; Device.Open(Shown); }
         public void Dismiss() { IsShowing = false; Device.Close(Shown); }
         public void Hide() => Dismiss();
     }

@@ -9,13 +9,13 @@ namespace Android.App
     {
         public Bundle Arguments { get; set; }
         public Activity Activity { get; internal set; }
-        public string Tag { get; internal set; }
+        internal string Tag { get; set; }
     }
 
     public class DialogFragment : Fragment
     {
         FragmentManager manager;
-        public Dialog Dialog { get; private set; }
+        Dialog dialog;
 
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new(Activity);
 
@@ -29,8 +29,8 @@ namespace Android.App
             Ui.Post(() =>
             {
                 if (this.manager == null) return; // dismissed before it came up
-                Dialog = OnCreateDialog(null);
-                Dialog?.Show();
+                dialog = OnCreateDialog(null);
+                dialog?.Show();
             });
         }
 
@@ -39,7 +39,7 @@ namespace Android.App
             var m = manager;
             manager = null;
             m?.Remove(this);
-            Ui.Post(() => Dialog?.Dismiss());
+            Ui.Post(() => dialog?.Dismiss());
         }
     }
 

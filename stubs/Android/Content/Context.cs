@@ -110,7 +110,7 @@ namespace Android.Content
         public List<string> Actions { get; } = new();
     }
 
-    public enum ReceiverFlags { Exported = 2, NotExported = 4 }
+    public enum ReceiverFlags { Exported = 2 }
 
     [Flags]
     public enum Bind { AutoCreate = 1 }

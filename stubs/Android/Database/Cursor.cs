@@ -8,7 +8,6 @@ namespace Android.Database
         int GetColumnIndex(string columnName);
         int GetInt(int columnIndex);
         long GetLong(int columnIndex);
-        string GetString(int columnIndex);
         void Close();
     }
 
@@ -25,7 +24,6 @@ namespace Android.Database
         public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
         public int GetInt(int columnIndex) => Convert.ToInt32(rows[position][columnIndex]);
         public long GetLong(int columnIndex) => Convert.ToInt64(rows[position][columnIndex]);
-        public string GetString(int columnIndex) => rows[position][columnIndex]?.ToString();
         public void Close() { }
     }
 }

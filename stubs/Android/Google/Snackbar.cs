@@ -6,24 +6,20 @@ namespace Google.Android.Material.Snackbar
 {
     public class Snackbar : Java.Lang.Object
     {
-        public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
-        public const int LengthLong = 0;
+        public const int LengthLong = 0; // (Short -1, Indefinite -2)
 
         readonly string text;
-        readonly int duration;
 
-        Snackbar(global::Android.Views.View parent, string text, int duration)
+        Snackbar(global::Android.Views.View parent, string text)
         {
             View = new global::Android.Views.View(parent?.Context);
             this.text = text;
-            this.duration = duration;
         }
 
         /// <summary>The snackbar's own view (the app colours it).</summary>
         public global::Android.Views.View View { get; }
 
-        public static Snackbar Make(global::Android.Views.View view, ICharSequence text, int duration) => new(view, text?.ToString(), duration);
+        public static Snackbar Make(global::Android.Views.View view, ICharSequence text, int duration) => new(view, text?.ToString());
 
         /// <summary>Shows "snackbar [COLOUR] text": GREEN/GREY/RED for the app's three colours, else the hex.</summary>
         public void Show()

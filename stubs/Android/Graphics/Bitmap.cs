@@ -26,7 +26,6 @@ namespace Android.Graphics
             CompressFormat(SKEncodedImageFormat format) { Format = format; }
             internal SKEncodedImageFormat Format { get; }
             public static readonly CompressFormat Png = new(SKEncodedImageFormat.Png);
-            public static readonly CompressFormat Jpeg = new(SKEncodedImageFormat.Jpeg);
         }
 
         public static Bitmap CreateBitmap(int width, int height, Config config) =>

@@ -15,7 +15,6 @@ namespace Android.Graphics
 
         public static Color Transparent => new(0);
         public static Color White => new(unchecked((int)0xFFFFFFFF));
-        public static Color Black => new(unchecked((int)0xFF000000));
 
         /// <summary>Parses #RRGGBB or #AARRGGBB.</summary>
         public static Color ParseColor(string text)

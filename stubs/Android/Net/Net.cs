@@ -24,7 +24,6 @@ namespace Android.Net
     public sealed class NetworkInfo : Java.Lang.Object
     {
         public bool IsConnectedOrConnecting => true;
-        public bool IsConnected => true;
         public ConnectivityType Type => ConnectivityType.Wifi;
     }
 }

@@ -31,8 +31,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21, LollipopMr1 = 22, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31,
-        Tiramisu = 33, UpsideDownCake = 34,
+        LollipopMr1 = 22, M = 23, P = 28, Q = 29, R = 30, S = 31, UpsideDownCake = 34,
     }
 
     public static class Environment

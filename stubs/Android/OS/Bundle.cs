@@ -9,7 +9,6 @@ namespace Android.OS
 
         public void PutString(string key, string value) => values[key] = value;
         public void PutBoolean(string key, bool value) => values[key] = value;
-        public void PutLong(string key, long value) => values[key] = value;
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v as string : null;
         public bool GetBoolean(string key) => values.TryGetValue(key, out var v) && v is bool b && b;
         public long GetLong(string key) => values.TryGetValue(key, out var v) && v is long l ? l : 0;

@@ -13,6 +13,9 @@ public class ShownDialog
     public string Message { get; set; }
     /// <summary>Buttons by their text, in order; answering one runs its action and closes the dialog.</summary>
     public List<(string Text, Action Action)> Buttons { get; } = new();
+
+    /// <summary>What the back key does to the dialog (it closes a cancelable one); null when back does not close it.</summary>
+    public Action Cancel { get; set; }
 }
 
 public static class Device
@@ -66,9 +69,13 @@ public static class Device
         set => paperOut = value;
     }
 
+    /// <summary>Raised after a dialog opens (the AndroidHost notes it, since it may close before the next look).</summary>
+    public static event Action<ShownDialog> Opened;
+
     public static void Open(ShownDialog dialog)
     {
         lock (Dialogs) { Dialogs.Remove(dialog); Dialogs.Add(dialog); }
+        Opened?.Invoke(dialog);
     }
 
     public static void Close(ShownDialog dialog)

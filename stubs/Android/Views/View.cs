@@ -1,7 +1,7 @@
 // Stand-in for Android.Views.View: a native view; here it carries the MAUI element it renders.
 namespace Android.Views
 {
-    public partial class View : Java.Lang.Object
+    public class View : Java.Lang.Object
     {
         public View(Android.Content.Context context) { Context = context; }
         public Android.Content.Context Context { get; }

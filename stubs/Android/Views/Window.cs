@@ -21,7 +21,6 @@ namespace Android.Views
         public class LayoutParams
         {
             public const int MatchParent = -1;
-            public const int WrapContent = -2;
         }
     }
 }

@@ -20,12 +20,6 @@ namespace CommunityToolkit.Maui.Alerts
 {
     public class Snackbar : ISnackbar
     {
-        // The snackbar colours of 003 DorsanorSnackbar, named as the Android snackbar stand-in names them.
-        static readonly Dictionary<string, string> colourNames = new()
-        {
-            ["#FF008100"] = "GREEN", ["#FF494949"] = "GREY", ["#FFC00000"] = "RED",
-        };
-
         public string Text { get; init; }
         public SnackbarOptions VisualOptions { get; init; }
 
@@ -35,8 +29,9 @@ namespace CommunityToolkit.Maui.Alerts
 
         public Task Show(CancellationToken token = default)
         {
-            var hex = VisualOptions.BackgroundColor?.ToArgbHex(true);
-            var colour = hex == null ? "DEFAULT" : colourNames.GetValueOrDefault(hex.ToUpperInvariant(), hex);
+            // 003 DorsanorSnackbar's colours by name, as the Android snackbar stand-in names them; else the hex.
+            var colour = VisualOptions.BackgroundColor?.ToArgbHex().ToUpperInvariant() ?? "#323232"; // Material's default
+            colour = colour switch { "#008100" => "GREEN", "#494949" => "GREY", "#C00000" => "RED", _ => colour };
             AndroidStandIn.Device.Notice($"snackbar [{colour}] {Text}");
             return Task.CompletedTask;
         }

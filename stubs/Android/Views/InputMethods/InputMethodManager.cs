@@ -1,7 +1,7 @@
 // Stand-in for Android.Views.InputMethods: the soft keyboard service (there is no native keyboard here).
 namespace Android.Views.InputMethods
 {
-    public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1 }
+    public enum HideSoftInputFlags { None = 0 }
 
     public sealed class InputMethodManager : Java.Lang.Object
     {
