@@ -126,7 +126,7 @@ sealed class Screen
             {
                 view.BindingContext = item;
                 view.Parent = list;
-                var inner = new Screen(view);
+                var inner = Of(view);
                 var line = string.Join(" | ", inner.Lines());
                 Line(Mark($"[item] {line}", enabled), new Target(list, item, ItemView: view));
             }
@@ -134,7 +134,15 @@ sealed class Screen
         }
     }
 
-    Screen(Element element) => Walk(element);
+    Screen() { }
+
+    /// <summary>The lines of one element (a dialog's content, a list item's view).</summary>
+    public static Screen Of(Element element)
+    {
+        var screen = new Screen();
+        screen.Walk(element);
+        return screen;
+    }
 
     IEnumerable<string> Lines() => text.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()[(l.Trim().IndexOf(' ') + 1)..]);
 
@@ -142,7 +150,7 @@ sealed class Screen
     public static string DialogText(ShownDialog dialog)
     {
         var parts = new List<string> { dialog.Title, dialog.Message };
-        if (dialog.Content is Element content) parts.AddRange(new Screen(content).Lines());
+        if (dialog.Content is Element content) parts.AddRange(Of(content).Lines());
         parts.AddRange(dialog.Buttons.Select(b => $"[{b.Text}]"));
         return string.Join(" / ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
     }

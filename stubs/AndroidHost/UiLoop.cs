@@ -76,7 +76,7 @@ sealed class UiLoop : SynchronizationContext, IDispatcher, IDispatcherProvider, 
         while (Environment.TickCount64 < end)
         {
             if (Volatile.Read(ref pending) == 0 && ThreadPool.PendingWorkItemCount == 0
-                && Environment.TickCount64 - lastWork >= quiet.TotalMilliseconds && !busy())
+                && Environment.TickCount64 - lastWork >= quiet.TotalMilliseconds && !Invoke(busy))
                 return;
             Thread.Sleep(20);
         }
