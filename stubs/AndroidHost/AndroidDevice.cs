@@ -261,6 +261,21 @@ public sealed class AndroidDevice : IDisposable
     }
 
     /// <summary>
+    /// The system's download service ends a download of the app into the device's Download folder and
+    /// broadcasts it, as Android does; returns the screen.
+    /// </summary>
+    public string DownloadComplete(bool successful)
+    {
+        var folder = Android.App.Application.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+        File.WriteAllText(Path.Combine(folder, "app.apk"), "APK");
+        var id = Android.App.DownloadManager.Register(successful ? Android.App.DownloadStatus.Successful : Android.App.DownloadStatus.Failed);
+        loop.Invoke(() => Android.Content.Context.SendBroadcast(
+            new Android.Content.Intent(Android.App.DownloadManager.ActionDownloadComplete).PutExtra(Android.App.DownloadManager.ExtraDownloadId, id)));
+        WaitIdle();
+        return Screen();
+    }
+
+    /// <summary>
     /// Android starts the app in a new process: the app's process-wide state from an earlier start in this
     /// process (the loaded config and texts) is dropped, as a new process would not have it.
     /// </summary>

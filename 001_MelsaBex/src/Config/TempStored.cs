@@ -12,18 +12,32 @@ public class TempStored
     public ValesTempStored Vale { get; set; }
 }
 
-/// <summary>A ticket: its games, and once sold the host's NSU and date.</summary>
+/// <summary>
+/// A ticket: its games, the draw date and lotteries, and once sold the host's NSU, date (yyMMddHHmmss)
+/// and the lines the host has the ticket print (TextoHost).
+/// </summary>
 public class PuleTempStored
 {
     public List<JogoTempStored> Jogos { get; set; } = new List<JogoTempStored>();
+    public DateTime DataAposta { get; set; }
+    public List<LoteriasModel> Loterias { get; set; } = new List<LoteriasModel>();
     public string NSUHost { get; set; }
     public string DataHora { get; set; }
+    public string TextoHost { get; set; }
+
+    /// <summary>
+    /// What the ticket costs, in cents: the games and their vales, once for each lottery.
+    /// </summary>
+    public int Total() => Jogos.Sum(j => j.Valor + j.Vales.Sum(v => v.Valor)) * Loterias.Count;
 
     public void ClearPule()
     {
         Jogos.Clear();
+        Loterias.Clear();
+        DataAposta = default;
         NSUHost = null;
         DataHora = null;
+        TextoHost = null;
     }
 }
 

@@ -20,7 +20,7 @@ namespace MelsaBex.Droid
     public static class JavaInterop
     {
         // Método estático para chamar a função em Java
-        public static void Print(BluetoothDevice device, BluetoothSocket socket, int quantity, Context context, PrinterModelDevice modelDevice, string fileName)
+        public static bool Print(BluetoothDevice device, BluetoothSocket socket, int quantity, Context context, PrinterModelDevice modelDevice, string fileName)
         {
             try
             {
@@ -51,8 +51,7 @@ namespace MelsaBex.Droid
 
                 // Chama o método Java
                 JNIEnv.CallStaticVoidMethod(classRef, methodId, methodParams);
-
-
+                return true;
             }
             catch (Java.Lang.Exception jex)
             {
@@ -64,6 +63,7 @@ namespace MelsaBex.Droid
             {
                 LogMessages.ReportPrinterError(ex, modelDevice);
             }
+            return false;
         }
 
         private static string GetPrinterClass(PrinterModelDevice modelDevice)

@@ -1,4 +1,5 @@
 using System.Net;
+using MelsaBex.Services;
 using MelsaBex.View;
 using MelsaBex.View.KeyBoards;
 
@@ -62,6 +63,24 @@ public class Helper
     private static readonly Dictionary<string, Func<Page>> menuPages = new()
     {
         ["jogos"] = () => new JogosMenuPage(),
+        ["emissaodepule"] = () =>
+        {
+            JogosMenuPage.ResetData();
+            return new ModalidadePage(JogosMenuPage.DadosTempStored);
+        },
+        ["manutencao"] = () => frame.config.Collector ? new ManutencaoCollectorPage() : new ManutencaoMenuPage(),
+        ["versao"] = ManutencaoMenuPage.VersionPage,
+    };
+
+    /// <summary>
+    /// The menu entries that run a task and open no page, by their parameter.
+    /// </summary>
+    private static readonly Dictionary<string, Func<Task>> menuActions = new()
+    {
+        ["inicializacao"] = ManutencaoMenuPage.Init,
+        ["testeconexao"] = ManutencaoMenuPage.TestConnection,
+        ["atualizartabelas"] = () => new frame().ForceUpdateTables(),
+        ["atualizarapp"] = () => DependencyService.Get<IFileConfigManager>().UpdateApp(),
     };
 
     /// <summary>
@@ -105,9 +124,72 @@ public class Helper
                 nav.RemovePage(page);
             return true;
         }
+        if (menuActions.TryGetValue(parametro, out var action))
+        {
+            await action();
+            return false;
+        }
         if (!menuPages.TryGetValue(parametro, out var create))
             return false;
         await SafeNavigation.PushAsync(create());
         return true;
     }
+
+    /// <summary>
+    /// After the printer model is saved: a Bluetooth model picks one of the paired devices, a Positivo terminal
+    /// connects to its built-in printer (ImpressoraPage does it), a model printed through the vendor classes
+    /// needs no pairing.
+    /// </summary>
+    public async Task ResolvePrinterSelection()
+    {
+        var model = frame.config.ModelDevice;
+        if (model == Model.ConfigModel.PrinterModelDevice.BLUETOOTH || model == Model.ConfigModel.PrinterModelDevice.ESCPOS)
+            await SafeNavigation.PushAsync(new ImpressoraPage(await DependencyService.Get<IPrinterService>().ListPrintersAsync()));
+        else if (Model.PrinterModelExtensions.IsPositivoPrinter(model))
+            await SafeNavigation.PushAsync(new ImpressoraPage());
+        else
+        {
+            App.isPrinterPaired = true;
+            DependencyService.Get<IUserDialogs>().SnackbarShow("IMPRESSORA CONECTADA COM SUCESSO", Audio.AnuncioType.Sucesso);
+            await Application.Current.MainPage.Navigation.PopToRootAsync();
+        }
+    }
+
+    /// <summary>
+    /// The games already on the ticket, each with its vales on lines of their own (the sale pages' panel).
+    /// </summary>
+    public static string GetDetalheJogo(Config.TempStored dados) =>
+        string.Join("\n", dados.Pule.Jogos.Select(j => Words(j.JogoN + ":", j.Modalidade.Abrev, j.Colocacao, Utils.GetEmd(j.Emd),
+                string.Join(", ", j.NumberOnGrid), (j.Valor / 100m).ToString("C2"))
+            + string.Concat(j.Vales.Select(v => "\n" + Words("V -", v.ValeMod.Abrev, v.ValeColocacao, Utils.GetEmd(v.Emd), (v.Valor / 100m).ToString("C2"))))));
+
+    /// <summary>
+    /// The parts that are not empty, separated by a space.
+    /// </summary>
+    public static string Words(params string[] parts) => string.Join(" ", parts.Where(p => !string.IsNullOrEmpty(p)));
+
+    /// <summary>
+    /// Caps the typed digits of a stake in cents at max and gives them with their money text: ("1234", "R$ 12,34").
+    /// </summary>
+    public static (string, string) VerifyMaxLength(string digits, int max)
+    {
+        if (digits.Length > max)
+            digits = digits[..max];
+        return (digits, decimal.Parse((int.Parse(digits) / 100d).ToString()).ToString("C2"));
+    }
+
+    /// <summary>
+    /// Removes the pages between the last page of this type and the page on top. It runs after the navigation
+    /// already queued on the main thread, so a page pushed just before is the one left on top.
+    /// </summary>
+    public static void ReturnTo(string pageTypeName) => MainThread.BeginInvokeOnMainThread(() =>
+    {
+        var nav = Application.Current.MainPage.Navigation;
+        var stack = nav.NavigationStack.ToList();
+        var index = stack.FindLastIndex(p => p.GetType().Name == pageTypeName);
+        if (index < 0)
+            return;
+        foreach (var page in stack.Skip(index + 1).SkipLast(1))
+            nav.RemovePage(page);
+    });
 }

@@ -652,7 +652,7 @@ namespace MelsaBex.Shared
         /// <summary>
         /// Runs the code check before the init that reloads the tables, with no snackbar shown.
         /// </summary>
-        async Task ForceUpdateTables()
+        public async Task ForceUpdateTables()
         {
             var ifp = new InitialCodeViewModel();
 

@@ -32,9 +32,14 @@ public class MainMenu : ContentPage
         BindingContext = new ViewModelBase();
     }
 
-    protected override void OnAppearing()
+    /// <summary>
+    /// Back from a transaction: the operation the host asked for (force digit of field 3) runs here.
+    /// </summary>
+    protected override async void OnAppearing()
     {
         Content.IsEnabled = true;
         base.OnAppearing();
+        using var trn = new frame();
+        await trn.TrnCheckAutomaticInit();
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using MelsaBex.Model.ConfigModel;
+using static MelsaBex.Model.ConfigModel;
 using MelsaBex.Services;
 using MelsaBex.Shared;
 

@@ -49,7 +49,8 @@ namespace Android.Bluetooth
         {
             if (device != BluetoothAdapter.BondedPrinter)
                 throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
-            if (Device.PaperOut) throw new Java.IO.IOException("printer out of paper");
+            // a printer that is off (or out of paper) does not answer the RFCOMM connect
+            if (Device.PaperOut) throw new Java.IO.IOException("read failed, socket might closed or timeout, read ret: -1");
             printer = new EscPosPrinter(device);
             Device.Log($"bluetooth: connected to {device.Name} ({device.Address})");
         }

@@ -1,5 +1,6 @@
 // Stand-in for the ESC/POS thermal printer at the other end of the Bluetooth socket: it keeps the raw
-// bytes of each job (printer/escpos-<time>.bin) and draws the GS v 0 raster it receives into a PNG.
+// bytes of each connection (printer/escpos-<time>.bin, written as they arrive) and draws the GS v 0 raster
+// of each job it prints into a PNG.
 using System.Collections.Concurrent;
 using SkiaSharp;
 using Device = AndroidStandIn.Device;
@@ -10,6 +11,7 @@ namespace Android.Bluetooth
     {
         const int LineDots = 24; // paper fed per line feed
         readonly BluetoothDevice device;
+        readonly string raw; // the connection's bytes
         readonly List<byte> job = new();
         readonly List<byte[]> rows = new(); // printed dot rows, 1 bit per dot, MSB left
         readonly List<string> text = new();
@@ -21,6 +23,8 @@ namespace Android.Bluetooth
         public EscPosPrinter(BluetoothDevice device)
         {
             this.device = device;
+            raw = Path.Combine(Device.Dir("printer"), $"escpos-{DateTime.Now:yyyyMMdd-HHmmss-fff}.bin");
+            File.WriteAllBytes(raw, Array.Empty<byte>());
             Output = new OutStream(this);
             Input = new InStream();
         }
@@ -33,7 +37,8 @@ namespace Android.Bluetooth
             lock (job)
             {
                 if (closed) throw new Java.IO.IOException("bt socket closed");
-                if (Device.PaperOut) throw new Java.IO.IOException("printer out of paper");
+                if (Device.PaperOut) throw new Java.IO.IOException("Broken pipe");
+                using (var file = new FileStream(raw, FileMode.Append)) file.Write(buffer, offset, count);
                 job.AddRange(new ArraySegment<byte>(buffer, offset, count));
                 Parse();
             }
@@ -128,18 +133,14 @@ namespace Android.Bluetooth
             for (int i = 0; i < lines * LineDots; i++) rows.Add(new byte[rowBytes]);
         }
 
-        /// <summary>Writes the job (its first <paramref name="end"/> bytes) and its picture; the rest starts the next job.</summary>
+        /// <summary>Ends the job (the first <paramref name="end"/> bytes received) and writes its picture; the rest starts the next job.</summary>
         void EndJob(int end)
         {
             FlushLine();
-            var stamp = DateTime.Now.ToString("yyyyMMdd-HHmmss-fff");
-            var dir = Device.Dir("printer");
-            var bin = Path.Combine(dir, $"escpos-{stamp}.bin");
-            File.WriteAllBytes(bin, job.GetRange(0, end).ToArray());
-            var what = $"{end} bytes -> printer/{Path.GetFileName(bin)}";
+            var what = $"{end} bytes (in printer/{Path.GetFileName(raw)})";
             if (rows.Count > 0)
             {
-                var png = Path.Combine(dir, $"escpos-{stamp}.png");
+                var png = Path.Combine(Device.Dir("printer"), $"escpos-{DateTime.Now:yyyyMMdd-HHmmss-fff}.png");
                 SavePng(png);
                 what += $", image {rowBytes * 8}x{rows.Count} -> printer/{Path.GetFileName(png)}";
             }

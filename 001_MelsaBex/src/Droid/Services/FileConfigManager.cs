@@ -64,7 +64,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                 return;
             }
 
-            await Dialog.Update(Resources.Strings.DebugMessages.Dialog_VerifyVersion);
+            await Dialog.Show(Resources.Strings.DebugMessages.Dialog_VerifyVersion);
             await Task.Delay(100);
 
             var ret = IsLastVersionInstalled();
@@ -84,13 +84,13 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                     try
                     {
                         Dialog.Dismiss();
-                        await Dialog.Update(Resources.Strings.DebugMessages.Dialog_DownloadApp);
+                        await Dialog.Show(Resources.Strings.DebugMessages.Dialog_DownloadApp);
                         var MyApp = Android.App.Application.Context.ApplicationContext;
                         var appBytes = await new HttpClient().GetAsync(Preferences.Get("UpdateBaseUrl", "https://updates.example/") + "admaui.apk");
                         var data = await appBytes.Content.ReadAsByteArrayAsync();
                         
                         Dialog.Dismiss();
-                        await Dialog.Update(Resources.Strings.DebugMessages.Dialog_Updating);
+                        await Dialog.Show(Resources.Strings.DebugMessages.Dialog_Updating);
                         await Task.Delay(100);
                         
                         var docsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);

@@ -442,8 +442,11 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                 {
                     try
                     {
-                        await _escPosDriver.PrintImageAsync(bmp);
-                        await _escPosDriver.FeedAndCutAsync();
+                        for (int i = 0; i < qtd; i++)
+                        {
+                            await _escPosDriver.PrintImageAsync(bmpCutted);
+                            await _escPosDriver.FeedAndCutAsync();
+                        }
                         return true;
                     }
                     catch (System.Exception ex)
@@ -498,7 +501,11 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                         // A qtd of 0 or less prints nothing but still returns true.
                         for (int i = 0; i < qtd; i++)
                         {
-                            await _positivoManager.PrintBitmap(bmpAndroid);
+                            if (!await _positivoManager.PrintBitmap(bmpAndroid))
+                            {
+                                DependencyService.Get<IUserDialogs>().SnackbarShow(App.msgErr.GetValueOrDefault(App.ErrEnumOf(App.ErrMSGS.IMPRESSAO)));
+                                return false;
+                            }
                             if (qtd > 1) await Task.Delay(500);
                         }
                         return true;
@@ -533,8 +540,10 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
 
             var device = GetBluetoothDeviceByBondedAddress(Shared.frame.config.BondedDeviceAddress);
 
-            JavaInterop.Print(device, bluetoothSocket, qtd, Android.App.Application.Context.ApplicationContext, Shared.frame.config.ModelDevice, filePath);
-            return true;
+            if (JavaInterop.Print(device, bluetoothSocket, qtd, Android.App.Application.Context.ApplicationContext, Shared.frame.config.ModelDevice, filePath))
+                return true;
+            DependencyService.Get<IUserDialogs>().SnackbarShow(App.msgErr.GetValueOrDefault(App.ErrEnumOf(App.ErrMSGS.IMPRESSAO)));
+            return false;
         }
         catch (System.Exception e)
         {
@@ -755,14 +764,14 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                 if (_positivoManager == null)
                 {
                     _positivoManager = new PositivoDriver(context, modelDevice);
-                    // The first call creates the driver and runs PrinterInit once the service
-                    // connects. Later calls run PrinterInit directly. Either way it returns true
-                    // without waiting for the service, and ProcessPrint then calls ConnectAsync.
+                    // The first call creates the driver and waits (up to 5 s) for the service to
+                    // bind. Later calls run PrinterInit directly. Either way it returns true, and
+                    // ProcessPrint then calls ConnectAsync, which rebinds only if the bind failed.
                     _positivoManager.ServiceConnected += (s, e) =>
                     {
                         _positivoManager.PrinterInit();
                     };
-                    _positivoManager.OnPrinterStart();
+                    await _positivoManager.OnPrinterStart();
                 }
                 else
                 {

@@ -77,7 +77,7 @@ public class ValorService
         }
         catch (Exception e)
         {
-            e.ReportError(DebugMessages.Error_AddValeGame);
+            e.ReportError(DebugMessages.Error_ProcessVales);
             return null;
         }
     }

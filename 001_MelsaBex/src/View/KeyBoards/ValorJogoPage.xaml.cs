@@ -6,11 +6,10 @@ namespace MelsaBex.View.KeyBoards
     public partial class ValorJogoPage : IDisposable
     {
         /// <summary>
-        /// Sets no BindingContext, so bound fields and commands stay empty.
+        /// The stake of the sale in progress.
         /// </summary>
-        public ValorJogoPage()
+        public ValorJogoPage() : this(JogosMenuPage.DadosTempStored)
         {
-            this.InitializeComponent();
         }
 
         public ValorJogoPage(TempStored jogo)

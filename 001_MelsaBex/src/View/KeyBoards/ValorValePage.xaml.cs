@@ -8,11 +8,10 @@ namespace MelsaBex.View.KeyBoards;
 public partial class ValorValePage : ContentPage, IDisposable
 {
     /// <summary>
-    /// Sets no BindingContext, so page bindings stay empty until one is assigned.
+    /// The vale of the sale in progress.
     /// </summary>
-    public ValorValePage()
+    public ValorValePage() : this(JogosMenuPage.DadosTempStored)
     {
-        InitializeComponent();
     }
 
     public ValorValePage(TempStored dadoJogo)

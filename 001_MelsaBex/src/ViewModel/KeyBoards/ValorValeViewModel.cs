@@ -4,10 +4,12 @@ using MelsaBex.Resources.Strings;
 using MelsaBex.Shared;
 using MelsaBex.Model;
 using MelsaBex.View;
+using MelsaBex.View.KeyBoards;
 using System;
 using System.Text;
 using System.Threading.Tasks;
 using static MelsaBex.Shared.Helper;
+using static MelsaBex.Services.Valor.ValorService;
 using MelsaBex.Services;
 
 namespace MelsaBex.ViewModel.KeyBoards

@@ -132,7 +132,7 @@ public class PositivoDriver
         }
     }
 
-    public async Task PrintBitmap(Bitmap inputBitmap)
+    public async Task<bool> PrintBitmap(Bitmap inputBitmap)
     {
         if (_printerService == null)
         {
@@ -140,11 +140,11 @@ public class PositivoDriver
             if (!await ConnectAsync())
             {
                 Log.Error(TAG, "Abortando impressão: Não foi possível conectar ao serviço.");
-                return;
+                return false;
             }
         }
 
-        if (inputBitmap == null) return;
+        if (inputBitmap == null) return false;
 
         Bitmap finalBitmap = null;
 
@@ -161,7 +161,7 @@ public class PositivoDriver
                 return ProcessBitmapSafe(inputBitmap);
             });
 
-            if (finalBitmap == null) return;
+            if (finalBitmap == null) return false;
 
             var safeAttributes = new Dictionary<string, int>
             {
@@ -204,10 +204,12 @@ public class PositivoDriver
             }
 
             await Task.Delay(300);
+            return true;
         }
         catch (Exception ex)
         {
             LogMessages.ReportPrinterError(ex, _modelDevice);
+            return false;
         }
         finally
         {
@@ -289,6 +291,7 @@ public class PositivoDriver
         catch (Exception ex)
         {
             LogMessages.ReportPrinterError(ex, _modelDevice);
+            throw;
         }
     }
 
