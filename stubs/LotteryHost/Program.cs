@@ -32,8 +32,40 @@ Protocol (fixed here once; the app and this host both follow it; later issues ad
   INIT_COLLECTOR 0800 / 820000 (follow-up 820001)
     as INIT, and 44 ("0" + collector code) is required, else 62 (COBRADOR_INVALIDO); 41/42 are echoed.
 
-  Other transactions (sale, confirm, repeat, cancel, cash, cards, reports): not designed yet; answered with
-    the fields of "Every reply" and 39 = "00".
+  SALE 0200 / 210000 (follow-up 210001)
+    request: 4 ticket total in cents (games and vales, once for each lottery); 61 the lotteries, two-digit ids
+             ("0304"); 62 draw date yyMMdd; 63 the bets, at most 1998 chars (2 x 999):
+               a game  J/modality/colIni/colFin/colExt/EMD/value/numbers;  followed by its vales
+               a vale  V/modality/colIni/colFin/colExt/EMD/value;
+             modality = modalidades Id; EMD = E, M, ED, EM, MD, EMD or empty; value in cents, for one lottery;
+             numbers joined by ',', the numbers of a group by '.'.
+             A first 63 of exactly 999 chars is answered 39 "00" with the more digit 1 and no sale yet: the
+             terminal sends the rest of the bets (maybe nothing) in 63 of a 210001 request.
+    checks:  the draw date is not past (else 47 DATA_INVALIDA); every lottery is drawn on that weekday and, for
+             today, its draw time is still ahead (else 130 LOTERIA ENCERRADA); every game and vale is within
+             the aceitos limits of its modality, MaxAccepted applied as the game's AcceptType says ("1" the
+             value, "2" the value per number per position, other the value per number; a vale counts its
+             game's numbers) (else 70 VALOR_NAO_PERMITIDO); unreadable bets: 87.
+    reply:   38 the sale's NSU; 62 its date and time yyMMddHHmmss; 63 the lines (\n) the ticket prints besides
+             the games: "SORTEIO dd/MM/yyyy" and one line per lottery.
+  SALE_CONFIRM 0202 / 310000
+    request: 38 the NSU of the sale whose ticket was printed or shared.
+    reply:   the sale is confirmed (again is fine); 72 (NSU_INVALIDO) when this terminal (43) made no such sale.
+  The host keeps every sale (NSU, serial, date, draw date, lotteries, total, bets, confirmed) in its state.
+
+  Cards: a player's card, kept by its number (in the host's state), its balance in cents.
+    request: 61 the card number (digits); 62 its password (4 digits); 4 the amount in cents of a recharge or
+             a redemption; 63 the new password of a password change.
+    ACTIVATE_CARD    0600 / 610000  a new card, balance 0, with 62 as its password
+    RECHARGE_CARD    0200 / 240000  adds 4 to the balance
+    DISCHARGE_CARD   0200 / 250000  a redemption: takes 4 from the balance; 51 (SALDO INSUFICIENTE) past it
+    CHANGE_PASS_CARD 0600 / 620000  63 becomes the password
+    refusals: 14 (CARTAO INVALIDO) for a number that is no card, or is one already on activation;
+              80 (SENHA_INVALIDA) when 62 is not the card's password (all but activation).
+    reply:   4 the card's balance after a recharge or a redemption.
+
+  Other transactions (repeat, cancel, cash, reports): not designed yet; answered with the fields of
+    "Every reply" and 39 = "00".
 
   Set-up tables (field 63 of INIT): records "tag|v1|v2|...\n", Latin-1, no '|' or '\n' inside a value,
     booleans 0/1. A tag present replaces its whole table on the terminal.
@@ -73,12 +105,29 @@ static class Program
     static readonly Dictionary<string, (string Tid, string Ident)> terminals = new();
     // serial -> offset of the next part of the set-up tables
     static readonly Dictionary<string, int> cursors = new();
+    // serial -> the first part of a sale's bets, waiting for the rest
+    static readonly Dictionary<string, string> pendingBets = new();
+    static readonly List<Sold> sales = new();
+    // card number -> its password and balance in cents
+    static readonly Dictionary<string, (string Pass, long Balance)> cards = new();
+
+    sealed class Sold
+    {
+        public string Nsu, Serial, DataHora, Draw, Lotteries, Total, Bets;
+        public bool Confirmed;
+    }
 
     // One handler per processing code (first 4 digits): fills the reply, returns (field 39, more follows).
     static readonly Dictionary<string, Func<isoMessage, isoMessage, (string, bool)>> handlers = new()
     {
         ["8100"] = (req, rep) => Init(req, rep, collector: false),
         ["8200"] = (req, rep) => Init(req, rep, collector: true),
+        ["2100"] = Sale,
+        ["3100"] = Confirm,
+        ["6100"] = Card,
+        ["2400"] = Card,
+        ["2500"] = Card,
+        ["6200"] = Card,
     };
 
     static async Task Main(string[] args)
@@ -204,6 +253,106 @@ static class Program
         return ("00", more);
     }
 
+    static (string, bool) Sale(isoMessage req, isoMessage rep)
+    {
+        string serial = req.getFieldValue(43), part = req.getFieldValue(63);
+        bool followUp = req.getFieldValue(3).EndsWith('1');
+        if (!followUp && part.Length == 999)
+        {
+            pendingBets[serial] = part;
+            return ("00", true);
+        }
+        string bets = (followUp ? pendingBets.GetValueOrDefault(serial, "") : "") + part;
+        pendingBets.Remove(serial);
+        List<string[]> lotteries;
+        DateTime draw;
+        string refusal;
+        try
+        {
+            refusal = CheckSale(req.getFieldValue(61), req.getFieldValue(62), bets, out lotteries, out draw);
+        }
+        catch (Exception e) when (e is FormatException or IndexOutOfRangeException or DivideByZeroException)
+        {
+            return ("87", false);
+        }
+        if (refusal != null) return (refusal, false);
+        var sale = new Sold
+        {
+            Nsu = rep.getFieldValue(38), Serial = serial, DataHora = DateTime.Now.ToString("yyMMddHHmmss"),
+            Draw = req.getFieldValue(62), Lotteries = req.getFieldValue(61), Total = req.getFieldValue(4), Bets = bets,
+        };
+        sales.Add(sale);
+        rep.setFieldValue(62, sale.DataHora);
+        rep.setFieldValue(63, string.Join("\n", lotteries.Select(l => l[2]).Prepend($"SORTEIO {draw:dd/MM/yyyy}")));
+        Console.WriteLine($"SALE NSU {sale.Nsu} draw {sale.Draw} lotteries {sale.Lotteries} total {sale.Total} bets {bets}");
+        return ("00", false);
+    }
+
+    // Rows of the set-up tables: loterias|Id|Desc|Sun|..|Sat|Hour|Minute|Type|MaxPlace,
+    // modalidades|Id|..|AcceptType (9)|.., aceitos|IdModality|MaxAccepted|Multiply.
+    static string CheckSale(string lotteryIds, string drawDate, string bets, out List<string[]> lotteries, out DateTime draw)
+    {
+        lotteries = new();
+        var rows = tables.Split('\n').Select(line => line.Split('|')).ToList();
+        draw = DateTime.ParseExact(drawDate, "yyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+        if (draw < DateTime.Today) return "47";
+        if (lotteryIds.Length == 0 || lotteryIds.Length % 2 != 0) return "87";
+        foreach (var id in lotteryIds.Chunk(2).Select(c => int.Parse(c)))
+        {
+            var lot = rows.FirstOrDefault(r => r[0] == "loterias" && int.Parse(r[1]) == id);
+            if (lot == null || lot[3 + (int)draw.DayOfWeek] != "1" ||
+                draw == DateTime.Today && new TimeSpan(int.Parse(lot[10]), int.Parse(lot[11]), 0) <= DateTime.Now.TimeOfDay)
+                return "130";
+            lotteries.Add(lot);
+        }
+        string acceptType = null;
+        int numbers = 0;
+        var records = bets.Split(';', StringSplitOptions.RemoveEmptyEntries).Select(b => b.Split('/')).ToList();
+        foreach (var bet in records)
+        {
+            var mod = rows.FirstOrDefault(r => r[0] == "modalidades" && r[1] == bet[1]);
+            if (mod == null || !(bet[0] == "J" && bet.Length == 8 || bet[0] == "V" && bet.Length == 7 && acceptType != null))
+                return "87";
+            if (bet[0] == "J")
+                (acceptType, numbers) = (mod[9], bet[7].Split(',').Length);
+            int value = int.Parse(bet[6]), positions = int.Parse(bet[3]) - int.Parse(bet[2]) + 1;
+            int checkedValue = acceptType switch { "1" => value, "2" => value / numbers / positions, _ => value / numbers };
+            if (rows.Any(r => r[0] == "aceitos" && r[1] == bet[1] && checkedValue > int.Parse(r[2])))
+                return "70";
+        }
+        return records.Count == 0 ? "87" : null;
+    }
+
+    static (string, bool) Confirm(isoMessage req, isoMessage rep)
+    {
+        var sale = sales.FirstOrDefault(s => s.Nsu == req.getFieldValue(38) && s.Serial == req.getFieldValue(43));
+        if (sale == null) return ("72", false);
+        sale.Confirmed = true;
+        Console.WriteLine($"CONFIRM NSU {sale.Nsu}");
+        return ("00", false);
+    }
+
+    // The four card transactions, by their processing code (Protocol: Cards).
+    static (string, bool) Card(isoMessage req, isoMessage rep)
+    {
+        string job = req.getFieldValue(3)[..4], number = req.getFieldValue(61);
+        bool known = cards.TryGetValue(number, out var card);
+        if (job == "6100")
+        {
+            if (known || number.Length == 0) return ("14", false);
+            cards[number] = (req.getFieldValue(62), 0);
+            return ("00", false);
+        }
+        if (!known) return ("14", false);
+        if (card.Pass != req.getFieldValue(62)) return ("80", false);
+        long value = job == "6200" ? 0 : long.Parse(req.getFieldValue(4));
+        if (job == "2500" && value > card.Balance) return ("51", false);
+        cards[number] = card = job == "6200" ? (req.getFieldValue(63), card.Balance)
+            : (card.Pass, card.Balance + (job == "2400" ? value : -value));
+        if (job != "6200") rep.setFieldValue(4, card.Balance.ToString("D12"));
+        return ("00", false);
+    }
+
     static string Describe(isoMessage m)
     {
         var line = new StringBuilder(m.getFieldValue(0));
@@ -243,7 +392,9 @@ static class Program
         }
     }
 
-    // State file lines: "nsu|N" and "terminal|serial|TerminalId|IdentCode".
+    // State file lines: "nsu|N", "terminal|serial|TerminalId|IdentCode" and
+    // "sale|NSU|serial|yyMMddHHmmss|draw yyMMdd|lotteries|total|confirmed 0/1|bets"
+    // and "card|number|password|balance in cents".
     static void LoadState()
     {
         if (!File.Exists(stateFile)) return;
@@ -251,6 +402,13 @@ static class Program
         {
             if (record[0] == "nsu") nsu = int.Parse(record[1]);
             else if (record[0] == "terminal") terminals[record[1]] = (record[2], record[3]);
+            else if (record[0] == "card") cards[record[1]] = (record[2], long.Parse(record[3]));
+            else if (record[0] == "sale")
+                sales.Add(new Sold
+                {
+                    Nsu = record[1], Serial = record[2], DataHora = record[3], Draw = record[4], Lotteries = record[5],
+                    Total = record[6], Confirmed = record[7] == "1", Bets = record[8],
+                });
         }
     }
 
@@ -259,6 +417,8 @@ static class Program
         if (stateFile == null) return;
         File.WriteAllLines(stateFile, terminals
             .Select(t => $"terminal|{t.Key}|{t.Value.Tid}|{t.Value.Ident}")
-            .Prepend($"nsu|{nsu}"));
+            .Prepend($"nsu|{nsu}")
+            .Concat(sales.Select(s => $"sale|{s.Nsu}|{s.Serial}|{s.DataHora}|{s.Draw}|{s.Lotteries}|{s.Total}|{(s.Confirmed ? 1 : 0)}|{s.Bets}"))
+            .Concat(cards.Select(c => $"card|{c.Key}|{c.Value.Pass}|{c.Value.Balance}")));
     }
 }

@@ -7,7 +7,6 @@ namespace MelsaBex.View.Dynamic { }
 namespace MelsaBex.DAL { }
 namespace MelsaBex.Data.Transactions { }
 namespace MelsaBex.Messages { }
-namespace MelsaBex.Utils { }
 namespace MelsaBex.FONTES.Cambista.Jogos { }
 namespace MelsaBex.FONTES.Cambista.Mensagens { }
 namespace MelsaBex.FONTES.Cambista.Resultado { }

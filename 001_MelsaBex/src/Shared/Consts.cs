@@ -37,6 +37,11 @@ namespace MelsaBex.Shared
         /// This is the maximum coupon size used by printing.
         /// </summary>
         public const int MAX_COUPON = 18432;
+
+        /// <summary>
+        /// The request code of a ticket's print (IPrinterService.ProcessPrint).
+        /// </summary>
+        public const int PRINT = 2;
         #endregion
 
         #region consts for ValorModalidadeViewModel.cs

@@ -68,8 +68,14 @@ public class Helper
             JogosMenuPage.ResetData();
             return new ModalidadePage(JogosMenuPage.DadosTempStored);
         },
+        ["cartoes"] = () => new CartoesMenuPage(),
+        ["ativarcartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "ativarcartao"),
+        ["recarregarcartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "recarregarcartao"),
+        ["resgatecartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "resgatecartao"),
+        ["trocarsenhacartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "trocarsenhacartao"),
         ["manutencao"] = () => frame.config.Collector ? new ManutencaoCollectorPage() : new ManutencaoMenuPage(),
         ["versao"] = ManutencaoMenuPage.VersionPage,
+        ["impressora"] = () => new SelecionarImpressoraPage(),
     };
 
     /// <summary>

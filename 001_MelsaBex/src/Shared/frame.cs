@@ -294,6 +294,27 @@ namespace MelsaBex.Shared
                         }
 
                         break;
+                    case (int)TrnTypeEnum.TRN_TYPE_SALE:
+                    {
+                        // The ticket being sold (Protocol at the top of the LotteryHost): 4 the total, 61 the
+                        // two-digit lottery ids, 62 the draw date, 63 the bets, in a second send (code ...1)
+                        // with the rest when the host asks for it.
+                        var pule = View.JogosMenuPage.DadosTempStored.Pule;
+                        var bets = SaleBets(pule);
+                        var first = Math.Min(bets.Length, Consts.FRAME_MAX_SEND_BIT_LLL);
+                        if (!isFirstSend)
+                            pCode = pCode[..^1] + "1";
+                        MessageSend.setFieldValue(4, pule.Total().ToString("D12"));
+                        MessageSend.setFieldValue(61, string.Concat(pule.Loterias.Select(l => l.Id.ToString("D2"))));
+                        MessageSend.setFieldValue(62, pule.DataAposta.ToString("yyMMdd"));
+                        MessageSend.setFieldValue(63, isFirstSend ? bets[..first] : bets[first..]);
+                        isFirstSend = false;
+                        break;
+                    }
+                    case (int)TrnTypeEnum.TRN_TYPE_SALE_CONFIRM:
+                        // The sale whose ticket was printed or shared, by its host NSU.
+                        MessageSend.setFieldValue(38, int.Parse(View.JogosMenuPage.DadosTempStored.Pule.NSUHost).ToString("D6"));
+                        break;
                     case (int)TrnTypeEnum.TRN_TYPE_INIT:
                     case (int)TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR:
                         // Field 52 is the SIM ICCID, left-padded with zeros to 15 characters.
@@ -322,6 +343,19 @@ namespace MelsaBex.Shared
                                     .Append(config.CollectorCode.PadLeft(6)).Append(config.CollectorPass.PadLeft(4)).Append(0);
                             MessageSend.setFieldValue(61, bfr.ToString());
                         }
+                        break;
+                    case (int)TrnTypeEnum.TRN_TYPE_ACTIVATE_CARD:
+                    case (int)TrnTypeEnum.TRN_TYPE_RECHARGE_CARD:
+                    case (int)TrnTypeEnum.TRN_TYPE_DISCHARGE_CARD:
+                    case (int)TrnTypeEnum.TRN_TYPE_CHANGE_PASS_CARD:
+                        // The player's card (Protocol at the top of the LotteryHost): 61 its number, 62 its
+                        // password, 4 the amount in cents of a recharge or redemption, 63 the new password.
+                        MessageSend.setFieldValue(61, CartoesViewModel.cardNumber);
+                        MessageSend.setFieldValue(62, CartoesViewModel.cardPass);
+                        if (trnType == (int)TrnTypeEnum.TRN_TYPE_RECHARGE_CARD || trnType == (int)TrnTypeEnum.TRN_TYPE_DISCHARGE_CARD)
+                            MessageSend.setFieldValue(4, CartoesViewModel.amount.ToString("D12"));
+                        if (trnType == (int)TrnTypeEnum.TRN_TYPE_CHANGE_PASS_CARD)
+                            MessageSend.setFieldValue(63, CartoesViewModel.newCardPass);
                         break;
                     case (int)TrnTypeEnum.TRN_TYPE_REPORT_LEAF:
                     case (int)TrnTypeEnum.TRN_TYPE_REPORT_GENERAL_TRANS:
@@ -576,6 +610,15 @@ namespace MelsaBex.Shared
 
             return (messageType, processCode);
         }
+
+        /// <summary>
+        /// The bets of a ticket as SALE sends them: per game "J/modality/colIni/colFin/colExt/EMD/value/numbers;"
+        /// followed by its vales "V/modality/colIni/colFin/colExt/EMD/value;" (values in cents, numbers joined by
+        /// ',' and a group's numbers by '.').
+        /// </summary>
+        public static string SaleBets(PuleTempStored pule) => string.Concat(pule.Jogos.Select(j =>
+            $"J/{j.Modalidade.Id}/{j.SpecialMod.ColIni}/{j.SpecialMod.ColFin}/{j.SpecialMod.ColExt}/{Utils.GetEmd(j.Emd)}/{j.Valor}/{string.Join(",", j.NumberOnGrid)};"
+            + string.Concat(j.Vales.Select(v => $"V/{v.ValeMod.Id}/{v.ColIni}/{v.ColFin}/{v.ColExt}/{Utils.GetEmd(v.Emd)}/{v.Valor};"))));
 
         public async Task TrnCheckAutomaticInit()
         {

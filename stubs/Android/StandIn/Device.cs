@@ -62,7 +62,10 @@ public static class Device
 
     static bool paperOut;
 
-    /// <summary>The printer is out of paper: set here, or by a file printer/paper-out in the data folder.</summary>
+    /// <summary>
+    /// The printer is off or out of paper (set here, or by a file printer/paper-out in the data folder): the
+    /// Bluetooth printer's connect and writes fail, the vendor classes throw, the xcheng service reports it.
+    /// </summary>
     public static bool PaperOut
     {
         get => paperOut || File.Exists(Path.Combine(DataDir, "printer", "paper-out"));

@@ -21,7 +21,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
-using MelsaBex.Utils;
+using static MelsaBex.Shared.Utils;
 using static Android.OS.Build;
 
 namespace MelsaBex.Droid.Services;

@@ -1,13 +1,6 @@
-using FormsControls.Base;
-using System.Collections.Generic;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
 namespace MelsaBex.View.KeyBoards.Card
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class CartaoValorRecargaPage : AnimationPage
+    public partial class CartaoValorRecargaPage : ContentPage
     {
 
         public CartaoValorRecargaPage(string action)
