@@ -42,7 +42,7 @@ Protocol (fixed here once; the app and this host both follow it; later issues ad
              A first 63 of exactly 999 chars is answered 39 "00" with the more digit 1 and no sale yet: the
              terminal sends the rest of the bets (maybe nothing) in 63 of a 210001 request.
     checks:  the draw date is not past (else 47 DATA_INVALIDA); every lottery is drawn on that weekday and, for
-             today, its draw time is still ahead (else 130 LOTERIA ENCERRADA); every game and vale is within
+             today, its draw time is still ahead (else 71 LOTERIA ENCERRADA); every game and vale is within
              the aceitos limits of its modality, MaxAccepted applied as the game's AcceptType says ("1" the
              value, "2" the value per number per position, other the value per number; a vale counts its
              game's numbers) (else 70 VALOR_NAO_PERMITIDO); unreadable bets: 87.
@@ -302,7 +302,7 @@ static class Program
             var lot = rows.FirstOrDefault(r => r[0] == "loterias" && int.Parse(r[1]) == id);
             if (lot == null || lot[3 + (int)draw.DayOfWeek] != "1" ||
                 draw == DateTime.Today && new TimeSpan(int.Parse(lot[10]), int.Parse(lot[11]), 0) <= DateTime.Now.TimeOfDay)
-                return "130";
+                return "71";
             lotteries.Add(lot);
         }
         string acceptType = null;

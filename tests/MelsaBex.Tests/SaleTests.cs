@@ -123,6 +123,32 @@ public class SaleTests
     }
 
     [Fact]
+    public void HostRefusesALotteryItDoesNotDrawThatDayAndNoTicketIsShown()
+    {
+        var dir = Repo.NewDataDir();
+        AndroidDevice device;
+        using (new LotteryHost())
+            device = SalePage(dir);
+        using (device)
+        {
+            var shipped = File.ReadAllText(Path.Combine(Repo.Root, "stubs", "LotteryHost", "tables.txt"));
+            var tables = Path.Combine(Repo.NewDataDir(), "tables.txt");
+            File.WriteAllText(tables, shipped.Replace("loterias|3|PT 14:20|1|1|1|1|1|1|1|", "loterias|3|PT 14:20|0|0|0|0|0|0|0|"));
+            using var host = new LotteryHost("--tables", tables);
+            Numbers(device, "MILHAR", "1", "1234");
+            device.Tap("[button] OK");
+            device.KeyIn("100");
+            device.Tap("[button] CONCLUIR");
+            SetDate(device, Next(DayOfWeek.Wednesday));
+            device.Tap("[button] PT 14:20");
+            var screen = device.Tap("[button] CONCLUIR");
+            Assert.Contains("* snackbar [RED] LOTERIA ENCERRADA", screen);
+            Assert.Contains("== LoteriaJogoPage", screen);
+            Assert.Contains(host.Lines(), l => l.StartsWith("RSP 0210") && l.Contains("39=71"));
+        }
+    }
+
+    [Fact]
     public void NumbersPageRefusesAnIncompleteGroupAndARepeatedNumber()
     {
         using var host = new LotteryHost();
