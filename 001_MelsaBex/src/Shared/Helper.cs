@@ -68,6 +68,13 @@ public class Helper
             JogosMenuPage.ResetData();
             return new ModalidadePage(JogosMenuPage.DadosTempStored);
         },
+        ["caixa"] = () => new CaixaMenuPage(),
+        ["entrada"] = () => CaixaMenuPage.Next(1),
+        ["saida"] = () => CaixaMenuPage.Next(2),
+        ["cobranca"] = () => CaixaMenuPage.Next(3),
+        ["pagamento"] = () => CaixaMenuPage.Next(4),
+        ["pagtohaver"] = () => CaixaMenuPage.Next(5),
+        ["cobrancadeve"] = () => CaixaMenuPage.Next(6),
         ["cartoes"] = () => new CartoesMenuPage(),
         ["ativarcartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "ativarcartao"),
         ["recarregarcartao"] = () => new View.KeyBoards.Card.CartaoPage("cardNumber", "recarregarcartao"),
@@ -76,10 +83,13 @@ public class Helper
         ["manutencao"] = () => frame.config.Collector ? new ManutencaoCollectorPage() : new ManutencaoMenuPage(),
         ["versao"] = ManutencaoMenuPage.VersionPage,
         ["impressora"] = () => new SelecionarImpressoraPage(),
+        ["repetirpule"] = () => new RepetirPulePage(),
+        ["estornodepule"] = () => new EstornoPulePage(),
+        ["relatorios"] = () => new RelatoriosPage(),
     };
 
     /// <summary>
-    /// The menu entries that run a task and open no page, by their parameter.
+    /// The menu entries that run a task (which may open its own pages), by their parameter.
     /// </summary>
     private static readonly Dictionary<string, Func<Task>> menuActions = new()
     {
@@ -87,6 +97,8 @@ public class Helper
         ["testeconexao"] = ManutencaoMenuPage.TestConnection,
         ["atualizartabelas"] = () => new frame().ForceUpdateTables(),
         ["atualizarapp"] = () => DependencyService.Get<IFileConfigManager>().UpdateApp(),
+        ["reenviarpule"] = ImprimirPage.Resend,
+        ["reimpressao"] = ImprimirPage.Reprint,
     };
 
     /// <summary>

@@ -315,6 +315,18 @@ namespace MelsaBex.Shared
                         // The sale whose ticket was printed or shared, by its host NSU.
                         MessageSend.setFieldValue(38, int.Parse(View.JogosMenuPage.DadosTempStored.Pule.NSUHost).ToString("D6"));
                         break;
+                    case (int)TrnTypeEnum.TRN_TYPE_REPEAT_SALE:
+                        // The ticket to repeat: 38 its NSU, 14 the date it was sold; its bets come back in 63,
+                        // in parts (code ...1 asks for the next).
+                        if (!IsFirstLoop)
+                            pCode = pCode[..^1] + "1";
+                        MessageSend.setFieldValue(38, RepetirPuleViewModel.repeatNsu);
+                        MessageSend.setFieldValue(14, RepetirPuleViewModel.repeatDate.ToString("yyMMdd"));
+                        break;
+                    case (int)TrnTypeEnum.TRN_TYPE_CANCEL:
+                        // The ticket to cancel, by its NSU.
+                        MessageSend.setFieldValue(38, View.EstornoPulePage.Nsu);
+                        break;
                     case (int)TrnTypeEnum.TRN_TYPE_INIT:
                     case (int)TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR:
                         // Field 52 is the SIM ICCID, left-padded with zeros to 15 characters.
@@ -340,7 +352,7 @@ namespace MelsaBex.Shared
                         {
                             bfr?.Clear();
                             bfr.Append(field61).Append(currentCashType.ToString("D2"))
-                                    .Append(config.CollectorCode.PadLeft(6)).Append(config.CollectorPass.PadLeft(4)).Append(0);
+                                    .Append((config.CollectorCode ?? "").PadLeft(6)).Append((config.CollectorPass ?? "").PadLeft(4)).Append(0);
                             MessageSend.setFieldValue(61, bfr.ToString());
                         }
                         break;
@@ -444,7 +456,7 @@ namespace MelsaBex.Shared
                 return false;
             }
 
-            // Only report transactions collect field 63 here. Init data is read through the table
+            // Reports and the repeated ticket collect field 63 here. Init data is read through the table
             // buffer instead.
             switch (trnType)
             {
@@ -456,6 +468,8 @@ namespace MelsaBex.Shared
                 case (int)TrnTypeEnum.TRN_TYPE_REPORT_FULL_TRANS:
                 case (int)TrnTypeEnum.TRN_TYPE_REPORT_LEAF:
                 case (int)TrnTypeEnum.TRN_TYPE_RECEIVING_LIST:
+                case (int)TrnTypeEnum.TRN_TYPE_REPEAT_SALE:
+                case (int)TrnTypeEnum.TRN_TYPE_EXTRACT:
                     SStepProcessResponseData();
                     break;
             }

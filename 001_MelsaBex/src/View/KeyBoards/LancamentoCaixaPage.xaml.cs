@@ -1,12 +1,11 @@
 using MelsaBex.ViewModel.KeyBoards;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Microsoft.Maui.Controls.Xaml;
 
 namespace MelsaBex.View.KeyBoards
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class LancamentoCaixaPage : FormsControls.Base.AnimationPage, IDisposable
+    public partial class LancamentoCaixaPage : ContentPage, IDisposable
     {
         public LancamentoCaixaPage()
         {
