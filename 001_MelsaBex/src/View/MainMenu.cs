@@ -10,11 +10,8 @@ namespace MelsaBex.View;
 /// </summary>
 public class MainMenu : ContentPage
 {
-    private readonly bool fromLogin;
-
     public MainMenu(bool fromLogin)
     {
-        this.fromLogin = fromLogin;
         Title = StringMessages.Title_Menu;
         NavigationPage.SetHasBackButton(this, false);
         var list = new List<(string texto, string icone, string parametro)>();
