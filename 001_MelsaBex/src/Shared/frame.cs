@@ -634,6 +634,24 @@ namespace MelsaBex.Shared
             $"J/{j.Modalidade.Id}/{j.SpecialMod.ColIni}/{j.SpecialMod.ColFin}/{j.SpecialMod.ColExt}/{Utils.GetEmd(j.Emd)}/{j.Valor}/{string.Join(",", j.NumberOnGrid)};"
             + string.Concat(j.Vales.Select(v => $"V/{v.ValeMod.Id}/{v.ColIni}/{v.ColFin}/{v.ColExt}/{Utils.GetEmd(v.Emd)}/{v.Valor};"))));
 
+        /// <summary>
+        /// Runs a transaction on a new frame while its progress text shows; true when the host accepted it.
+        /// </summary>
+        public static async Task<bool> TrnWithProgress(TrnTypeEnum trnType, string progress)
+        {
+            var alert = DependencyService.Get<IDynamicAlertService>();
+            await alert.Show(progress);
+            try
+            {
+                using var trn = new frame();
+                return await trn.TrnInit(trnType);
+            }
+            finally
+            {
+                alert.Dismiss();
+            }
+        }
+
         public async Task TrnCheckAutomaticInit()
         {
             try

@@ -68,15 +68,10 @@ public class EstornoPulePage : ContentPage
 
     private async Task Cancel(string nsu)
     {
-        var alert = DependencyService.Get<IDynamicAlertService>();
         try
         {
             Nsu = nsu;
-            await alert.Show(msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
-            bool cancelled;
-            using (var trn = new frame())
-                cancelled = await trn.TrnInit(frame.TrnTypeEnum.TRN_TYPE_CANCEL);
-            alert.Dismiss();
+            var cancelled = await frame.TrnWithProgress(frame.TrnTypeEnum.TRN_TYPE_CANCEL, msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
             if (cancelled)
                 await Navigation.PushAsync(new ImprimirPage(Utils.PreviewTypeEnum.PREVIEW_CANCEL, frame.MessageRec.getFieldValue(63),
                     frame.config.printSecondCancelTicket ? 2 : 1));
@@ -85,7 +80,6 @@ public class EstornoPulePage : ContentPage
         }
         catch (Exception ex)
         {
-            alert.Dismiss();
             LogMessages.ReportError(ex, DebugMessages.Error_CancelGame);
             DependencyService.Get<IUserDialogs>().SnackbarShow(DebugMessages.Error_CancelGame, 3);
         }

@@ -137,12 +137,7 @@ public class ImprimirPage : ContentPage
     {
         if (dados != null)
         {
-            var alert = DependencyService.Get<IDynamicAlertService>();
-            await alert.Show(msg.GetValueOrDefault(EnumOf(MSGS.CONFIRMANDO_JOGO)));
-            bool confirmed;
-            using (var trn = new frame())
-                confirmed = await trn.TrnInit(frame.TrnTypeEnum.TRN_TYPE_SALE_CONFIRM);
-            alert.Dismiss();
+            var confirmed = await frame.TrnWithProgress(frame.TrnTypeEnum.TRN_TYPE_SALE_CONFIRM, msg.GetValueOrDefault(EnumOf(MSGS.CONFIRMANDO_JOGO)));
             if (!confirmed)
                 DependencyService.Get<IUserDialogs>().SnackbarShow(msg.GetValueOrDefault(EnumOf(MSGS.PULE_PENDENTE)), 3);
             DependencyService.Get<IFileConfigManager>().SavePoule(JsonConvert.SerializeObject(dados.Pule));

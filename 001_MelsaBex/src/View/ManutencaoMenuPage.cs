@@ -38,11 +38,7 @@ public class ManutencaoMenuPage : ContentPage
     /// <summary>Runs the terminal's set-up transaction again, with its progress shown.</summary>
     public static async Task Init()
     {
-        var alert = DependencyService.Get<IDynamicAlertService>();
-        await alert.Show(Consts.CONNECTIONSERVER);
-        using (var trn = new frame())
-            await trn.TrnInit(config.Collector ? TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR : TrnTypeEnum.TRN_TYPE_INIT);
-        alert.Dismiss();
+        await TrnWithProgress(config.Collector ? TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR : TrnTypeEnum.TRN_TYPE_INIT, Consts.CONNECTIONSERVER);
         ProcessMessages();
     }
 

@@ -177,12 +177,7 @@ public class CartoesViewModel : ViewModelBase
     private async Task Process()
     {
         var (type, done) = actions[action];
-        var alert = DependencyService.Get<IDynamicAlertService>();
-        await alert.Show(Consts.CONNECTIONSERVER);
-        bool ok;
-        using (var trn = new frame())
-            ok = await trn.TrnInit(type);
-        alert.Dismiss();
+        var ok = await frame.TrnWithProgress(type, Consts.CONNECTIONSERVER);
         if (!ok)
             return;
         var text = msg.GetValueOrDefault(EnumOf(done));

@@ -88,7 +88,6 @@ public class LoteriaJogoViewModel : ViewModelBase
     private async Task Sell()
     {
         var dialogs = DependencyService.Get<IUserDialogs>();
-        var alert = DependencyService.Get<IDynamicAlertService>();
         try
         {
             IsBusy = true;
@@ -97,11 +96,7 @@ public class LoteriaJogoViewModel : ViewModelBase
                 dialogs.SnackbarShow(msgErr.GetValueOrDefault(ErrEnumOf(ErrMSGS.LIMIT_NUM_ATINGIDOS)), 3);
                 return;
             }
-            await alert.Show(msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
-            bool sold;
-            using (var trn = new frame())
-                sold = await trn.TrnInit(frame.TrnTypeEnum.TRN_TYPE_SALE);
-            alert.Dismiss();
+            var sold = await frame.TrnWithProgress(frame.TrnTypeEnum.TRN_TYPE_SALE, msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
             if (!sold)
                 return;
             dados.Pule.NSUHost = frame.MessageRec.getFieldValue(38);
@@ -111,7 +106,6 @@ public class LoteriaJogoViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            alert.Dismiss();
             LogMessages.ReportError(ex, DebugMessages.Error_SendGame);
             dialogs.SnackbarShow(DebugMessages.Error_SendGame, 3);
         }

@@ -238,17 +238,12 @@ public class RelatoriosButtonsViewModel : ViewModelBase
     {
         if (IsBusy)
             return;
-        var alert = DependencyService.Get<IDynamicAlertService>();
         try
         {
             IsBusy = true;
             ConfirmCopyQtyValue.ChangeCanExecute();
             await Application.Current.MainPage.Navigation.PopModalAsync();
-            await alert.Show(msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
-            bool ok;
-            using (var trn = new frame())
-                ok = await trn.TrnInit(Relatorio);
-            alert.Dismiss();
+            var ok = await frame.TrnWithProgress(Relatorio, msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
             if (!ok)
                 return;
             if (string.IsNullOrWhiteSpace(frame.Buffer))
@@ -258,7 +253,6 @@ public class RelatoriosButtonsViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            alert.Dismiss();
             LogMessages.ReportError(ex, DebugMessages.Error_Reports);
             DependencyService.Get<IUserDialogs>().SnackbarShow(DebugMessages.Error_Reports, 3);
         }

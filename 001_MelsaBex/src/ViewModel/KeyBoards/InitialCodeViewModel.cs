@@ -77,12 +77,7 @@ public class InitialCodeViewModel : ViewModelBase
             if (silent)
                 return;
 
-            var alert = DependencyService.Get<IDynamicAlertService>();
-            await alert.Show(Consts.CONNECTIONSERVER);
-            bool ok;
-            using (var trn = new frame())
-                ok = await trn.TrnInit(config.Collector ? TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR : TrnTypeEnum.TRN_TYPE_INIT);
-            alert.Dismiss();
+            var ok = await frame.TrnWithProgress(config.Collector ? TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR : TrnTypeEnum.TRN_TYPE_INIT, Consts.CONNECTIONSERVER);
             if (!ok)
             {
                 // Not set up: the next start asks for the code again.

@@ -90,17 +90,12 @@ public class RepetirPuleViewModel : ViewModelBase
             dialogs.SnackbarShow(msgErr.GetValueOrDefault(ErrEnumOf(ErrMSGS.NSU_INVALIDO)), 3);
             return;
         }
-        var alert = DependencyService.Get<IDynamicAlertService>();
         try
         {
             IsBusy = true;
             repeatNsu = number.ToString("D6");
             repeatDate = date;
-            await alert.Show(msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
-            bool found;
-            using (var trn = new frame())
-                found = await trn.TrnInit(frame.TrnTypeEnum.TRN_TYPE_REPEAT_SALE);
-            alert.Dismiss();
+            var found = await frame.TrnWithProgress(frame.TrnTypeEnum.TRN_TYPE_REPEAT_SALE, msg.GetValueOrDefault(EnumOf(MSGS.PROCESSANDO)));
             if (!found)
                 return;
             var dados = JogosMenuPage.DadosTempStored;
@@ -126,7 +121,6 @@ public class RepetirPuleViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            alert.Dismiss();
             LogMessages.ReportError(ex, DebugMessages.Error_RepeatGame);
             dialogs.SnackbarShow(DebugMessages.Error_RepeatGame, 3);
         }

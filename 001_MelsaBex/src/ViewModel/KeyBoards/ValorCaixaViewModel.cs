@@ -77,12 +77,7 @@ public class ValorCaixaViewModel : ViewModelBase
         {
             IsBusy = true;
             SaveCommand.ChangeCanExecute();
-            var alert = DependencyService.Get<IDynamicAlertService>();
-            await alert.Show(Consts.CONNECTIONSERVER);
-            bool ok;
-            using (var trn = new frame())
-                ok = await trn.TrnInit(TrnTypeEnum.TRN_TYPE_RELEASE_CASH);
-            alert.Dismiss();
+            var ok = await frame.TrnWithProgress(TrnTypeEnum.TRN_TYPE_RELEASE_CASH, Consts.CONNECTIONSERVER);
             if (ok)
                 await PushAsync(new ImprimirPage(Utils.PreviewTypeEnum.PREVIEW_LANC, string.Join("\n", Receipt(true))));
         }
