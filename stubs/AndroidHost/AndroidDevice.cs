@@ -58,6 +58,7 @@ public sealed class AndroidDevice : IDisposable
             activity = new MelsaBex.MainActivity();
             activity.PerformCreate(new Bundle());
             window = (Window)app.Application.CreateWindow(new ActivationState(new MauiContext(app.Services)));
+            WindowPlatform.Attach(window, app.Services, loop);
             IWindow w = window;
             w.Created();                                      // Application.OnStart
             w.Activated();

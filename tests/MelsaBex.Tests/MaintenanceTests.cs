@@ -78,6 +78,23 @@ public class MaintenanceTests
     }
 
     [Fact]
+    public void ForceDigitFiveOffersATableRefreshThatOkRuns()
+    {
+        AndroidDevice device;
+        using (new LotteryHost("--force", "5"))
+            device = DeviceScreen.SetUp(Repo.NewDataDir());
+        using (device)
+        using (var host = new LotteryHost("--tables", Tables(t => t.Replace("mensagens|400|JOGOS", "mensagens|400|APOSTAS"))))
+        {
+            Assert.Contains("== dialog Atualização de tabelas", device.KeyIn("1234"));
+            var screen = device.Input("answer OK");
+            Assert.DoesNotContain("* snackbar [RED]", screen);
+            Assert.Contains("3=810000", host.Lines().Last(l => l.StartsWith("RSP")));
+            Assert.Equal("APOSTAS", App.msg[App.EnumOf(App.MSGS.JOGOS)]);
+        }
+    }
+
+    [Fact]
     public void AppUpdateDownloadsANewerVersionAndStartsItsInstall()
     {
         using var device = LoggedIn();

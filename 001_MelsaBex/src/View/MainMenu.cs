@@ -36,7 +36,7 @@ public class MainMenu : ContentPage
     {
         Content.IsEnabled = true;
         base.OnAppearing();
-        using var trn = new frame();
-        await trn.TrnCheckAutomaticInit();
+        // Not disposed here: an offered table refresh runs on this frame after the alert is answered.
+        await new frame().TrnCheckAutomaticInit();
     }
 }
