@@ -82,6 +82,8 @@ namespace MelsaBex
         {
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
+                // The session is the logged-in seller's: on the set-up and password pages there is none.
+                if (Microsoft.Maui.Controls.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is InitialCodePage or PasswordKeyboardPage) return;
                 await PopPopupAsync();
                 var nav = Microsoft.Maui.Controls.Application.Current.MainPage.Navigation;
         

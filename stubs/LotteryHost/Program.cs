@@ -50,7 +50,8 @@ Protocol (fixed here once; the app and this host both follow it; later issues ad
              the games: "SORTEIO dd/MM/yyyy" and one line per lottery.
   SALE_CONFIRM 0202 / 310000
     request: 38 the NSU of the sale whose ticket was printed or shared.
-    reply:   the sale is confirmed (again is fine); 72 (NSU_INVALIDO) when this terminal (43) made no such sale.
+    reply:   the sale is confirmed (again is fine); 72 (NSU_INVALIDO) when this terminal (43) made no such sale;
+             74 (PULE JA CANCELADA) when it was cancelled.
   The host keeps every sale (NSU, serial, date, draw date, lotteries, total, bets, confirmed, cancelled) in its state.
   REPEAT_SALE 0200 / 220000 (follow-up 220001)
     request: 38 the NSU of a sale (of any terminal); 14 the date it was sold, yyMMdd.
@@ -385,6 +386,7 @@ static class Program
     {
         var sale = sales.FirstOrDefault(s => s.Nsu == req.getFieldValue(38) && s.Serial == req.getFieldValue(43));
         if (sale == null) return ("72", false);
+        if (sale.Cancelled) return ("74", false);
         sale.Confirmed = true;
         Console.WriteLine($"CONFIRM NSU {sale.Nsu}");
         return ("00", false);

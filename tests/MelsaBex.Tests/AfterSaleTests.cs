@@ -152,7 +152,7 @@ public class AfterSaleTests
     }
 
     [Fact]
-    public void CancelPrintsTwoReceiptsAndTheTicketCannotBeCancelledOrRepeatedAgain()
+    public void CancelPrintsTwoReceiptsAndTheTicketCannotBeCancelledRepeatedOrResentAgain()
     {
         var dir = Repo.NewDataDir();
         using var host = new LotteryHost();
@@ -176,6 +176,10 @@ public class AfterSaleTests
         screen = device.KeyIn(nsu);
         Assert.Contains("* snackbar [RED] PULE JA CANCELADA", screen);
         Assert.Contains("== RepetirPulePage", screen);
+        device.Input("back");
+        screen = device.Tap("[button] REENVIAR PULE");
+        Assert.Contains("* snackbar [RED] PULE JA CANCELADA", screen);
+        Assert.Equal(3, Printed(dir).Length);
     }
 
     [Fact]

@@ -23,12 +23,7 @@ public class CashTests : IDisposable
     /// </summary>
     string CashTypes(bool collector)
     {
-        var tables = Path.Combine(hostDir, "tables.txt");
-        File.WriteAllText(tables, File.ReadAllText(Path.Combine(Repo.Root, "stubs", "LotteryHost", "tables.txt"))
-            .Replace("pos_config|Collector|0", $"pos_config|Collector|{(collector ? 1 : 0)}"));
-        host = new LotteryHost("--data", hostDir, "--tables", tables);
-        device = DeviceScreen.SetUp(dir);
-        device.KeyIn("1234");
+        LoggedIn(collector);
         device.Tap("[button] MANUTENCAO");
         if (collector)
             Assert.Contains("== ManutencaoMenuPage", device.KeyIn("42"));
@@ -36,6 +31,17 @@ public class CashTests : IDisposable
         device.Tap("[item] Escpos (Golink, Sunmi, Gertec e outros POS)");
         Assert.Contains("== MainMenu", device.Tap("[item] MPT-II | 00:11:22:33:44:55"));
         return device.Tap("[button] CAIXA");
+    }
+
+    /// <summary>A terminal set up (a collector terminal: pos_config Collector 1) and logged in.</summary>
+    void LoggedIn(bool collector)
+    {
+        var tables = Path.Combine(hostDir, "tables.txt");
+        File.WriteAllText(tables, File.ReadAllText(Path.Combine(Repo.Root, "stubs", "LotteryHost", "tables.txt"))
+            .Replace("pos_config|Collector|0", $"pos_config|Collector|{(collector ? 1 : 0)}"));
+        host = new LotteryHost("--data", hostDir, "--tables", tables);
+        device = DeviceScreen.SetUp(dir);
+        device.KeyIn("1234");
     }
 
     /// <summary>Taps digits on the page's keypad (no OK).</summary>
@@ -128,5 +134,16 @@ public class CashTests : IDisposable
         Assert.Contains("* snackbar [RED] DIGITE UM VALOR VALIDO", screen);
         Assert.Contains("== ConfigLancPage", screen);
         Assert.DoesNotContain(host.Lines(), l => l.Contains(" 3=230000 "));
+    }
+
+    [Fact]
+    public void CollectorTerminalWithNoCollectorSavedYetStillSendsItsTransactions()
+    {
+        LoggedIn(true);
+        device.Tap("[button] CARTOES");
+        device.Tap("[button] ATIVAR CARTAO");
+        device.KeyIn("5550001");
+        Assert.DoesNotContain("* snackbar [RED]", device.KeyIn("1234"));
+        Assert.Contains(host.Lines(), l => l.StartsWith("REQ") && l.Contains(" 3=610000 ") && l.Contains(" 44=000000 "));
     }
 }

@@ -123,13 +123,12 @@ public class PrintingTests
     }
 
     [Fact]
-    public void VendorModelIsMarkedPairedAndItsClassPrintsTheTicketFileForEachCopy()
+    public void VendorModelPicksThePairedPrinterAndItsClassPrintsTheTicketFileForEachCopy()
     {
         var dir = Repo.NewDataDir();
-        using var device = EscPosConnected(dir);
-        device.Tap("[button] MANUTENCAO");
-        device.Tap("[button] IMPRESSORA");
-        var screen = device.Tap("[item] Pax (A910, A920)");
+        using var device = PrinterModelPage(dir);
+        Assert.Contains("== ImpressoraPage", device.Tap("[item] Pax (A910, A920)"));
+        var screen = device.Tap(BondedPrinter);
         Assert.Contains(Connected, screen);
         Assert.Contains("== MainMenu", screen);
 
@@ -149,10 +148,9 @@ public class PrintingTests
     public void VendorPrintThatFailsIsReportedAsFailed()
     {
         var dir = Repo.NewDataDir();
-        using var device = EscPosConnected(dir);
-        device.Tap("[button] MANUTENCAO");
-        device.Tap("[button] IMPRESSORA");
+        using var device = PrinterModelPage(dir);
         device.Tap("[item] Arny (O1, AR-SP5)");
+        device.Tap(BondedPrinter);
         File.WriteAllText(Path.Combine(dir, "printer", "paper-out"), "");
 
         Assert.False(Print(1));

@@ -83,4 +83,19 @@ public class StartAndLoginTests
         Assert.All(Microsoft.Maui.Controls.Application.Current!.MainPage!.Navigation.NavigationStack,
             p => Assert.IsType<View.KeyBoards.PasswordKeyboardPage>(p));
     }
+
+    [Fact]
+    public void IdleTimeOnTheSetUpOrPasswordPageChangesNothing()
+    {
+        using var host = new LotteryHost();
+        using (var fresh = new AndroidDevice(Repo.NewDataDir()))
+        {
+            SessionManager.Instance.SessionDuration = TimeSpan.FromSeconds(1);
+            Assert.Contains("== InitialCodePage", fresh.Input("wait 1.5"));
+        }
+        using var device = DeviceScreen.SetUp(Repo.NewDataDir());
+        SessionManager.Instance.SessionDuration = TimeSpan.FromSeconds(1);
+        device.Input("wait 1.5");
+        Assert.Single(Microsoft.Maui.Controls.Application.Current!.MainPage!.Navigation.NavigationStack);
+    }
 }

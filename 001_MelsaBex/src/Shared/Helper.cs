@@ -154,23 +154,15 @@ public class Helper
     }
 
     /// <summary>
-    /// After the printer model is saved: a Bluetooth model picks one of the paired devices, a Positivo terminal
-    /// connects to its built-in printer (ImpressoraPage does it), a model printed through the vendor classes
-    /// needs no pairing.
+    /// After the printer model is saved: a Positivo terminal connects to its built-in printer (ImpressoraPage does it);
+    /// every other model prints through the saved Bluetooth device, so it picks one of the paired devices.
     /// </summary>
     public async Task ResolvePrinterSelection()
     {
-        var model = frame.config.ModelDevice;
-        if (model == Model.ConfigModel.PrinterModelDevice.BLUETOOTH || model == Model.ConfigModel.PrinterModelDevice.ESCPOS)
-            await SafeNavigation.PushAsync(new ImpressoraPage(await DependencyService.Get<IPrinterService>().ListPrintersAsync()));
-        else if (Model.PrinterModelExtensions.IsPositivoPrinter(model))
+        if (Model.PrinterModelExtensions.IsPositivoPrinter(frame.config.ModelDevice))
             await SafeNavigation.PushAsync(new ImpressoraPage());
         else
-        {
-            App.isPrinterPaired = true;
-            DependencyService.Get<IUserDialogs>().SnackbarShow("IMPRESSORA CONECTADA COM SUCESSO", Audio.AnuncioType.Sucesso);
-            await Application.Current.MainPage.Navigation.PopToRootAsync();
-        }
+            await SafeNavigation.PushAsync(new ImpressoraPage(await DependencyService.Get<IPrinterService>().ListPrintersAsync()));
     }
 
     /// <summary>

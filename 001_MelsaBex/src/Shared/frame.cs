@@ -210,7 +210,7 @@ namespace MelsaBex.Shared
                         bfr
                         .Append
                         (
-                            config.CollectorCode
+                            (config.CollectorCode ?? "")
                             .PadLeft(MessageSend.getFieldLength(44), '0')
                         )
                         .ToString()
