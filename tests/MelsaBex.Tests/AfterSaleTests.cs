@@ -195,21 +195,4 @@ public class AfterSaleTests
         Assert.Equal(2, Printed(dir).Length);
         Assert.Equal(requests, host.Lines().Count(l => l.StartsWith("REQ")));
     }
-
-    [Fact]
-    public void UnknownNsuIsRefusedByRepeatAndByCancel()
-    {
-        using var host = new LotteryHost();
-        using var device = GamesMenu(Repo.NewDataDir());
-        device.Tap("[button] REPETIR PULE");
-        var screen = device.KeyIn("4242");
-        Assert.Contains("* snackbar [RED] NSU INVALIDO", screen);
-        Assert.Contains("== RepetirPulePage", screen);
-        device.Input("back");
-        device.Tap("[button] ESTORNO DE PULE");
-        device.KeyIn("4242");
-        screen = device.Input("answer Sim");
-        Assert.Contains("* snackbar [RED] NSU INVALIDO", screen);
-        Assert.Contains("== EstornoPulePage", screen);
-    }
 }

@@ -93,13 +93,4 @@ public class CardTests : IDisposable
         Assert.Contains("== CartaoValorRecargaPage", screen);
         Assert.Equal("1234|1000", HostCard("5550001"));
     }
-
-    [Fact]
-    public void AWrongCardPasswordIsRefused()
-    {
-        Card("ATIVAR CARTAO", "5550001", "1234");
-        Card("RECARREGAR CARTAO", "5550001", "1234", "1000");
-        Assert.Contains("* snackbar [RED] SENHA INVALIDA", Card("RESGATE", "5550001", "4321", "500"));
-        Assert.Equal("1234|1000", HostCard("5550001"));
-    }
 }

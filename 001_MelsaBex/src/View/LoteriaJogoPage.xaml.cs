@@ -82,7 +82,8 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
     }
 
     /// <summary>
-    /// Returns the highest placement any bet or voucher on the ticket asks for; 0 with no bets.
+    /// Returns the highest placement any bet or voucher on the ticket asks for; with no bets and no
+    /// vouchers, Max() throws on the empty list.
     /// </summary>
     private int GetMaxColList(TempStored dados)
     {
@@ -105,7 +106,7 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
             }
         }
 
-        return maxPlaceList.DefaultIfEmpty(0).Max();
+        return maxPlaceList.Max();
     }
     /// <summary>
     /// A lottery whose MaxPlace is below the ticket's highest placement is disabled and greyed out.

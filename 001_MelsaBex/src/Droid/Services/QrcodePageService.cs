@@ -59,8 +59,8 @@ public class QrcodePageService : IQrcodePageService
 
     public void ShowQrcodePage(bool isReport)
     {
-        // On the main thread BeginInvokeOnMainThread runs its action at once, so InitQrcodePage has
-        // built the dialog when Show runs.
+        // InitQrcodePage posts its own work to the queue, so the dialog is created only after this
+        // block ends; Show runs first and acts on the previous dialog or on null.
         MainThread.BeginInvokeOnMainThread(() =>
         {
             // Cria a página C# (sua View MAUI)

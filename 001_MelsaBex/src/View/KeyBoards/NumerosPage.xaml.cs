@@ -17,11 +17,9 @@ public partial class NumerosPage : ContentPage, IDisposable
     bool heightChanged = false;
     private bool disposedValue;
 
-    /// <summary>
-    /// The numbers of the sale in progress.
-    /// </summary>
-    public NumerosPage() : this(JogosMenuPage.DadosTempStored)
+    public NumerosPage()
     {
+        InitializeComponent();
     }
 
     ~NumerosPage()
@@ -38,7 +36,7 @@ public partial class NumerosPage : ContentPage, IDisposable
         BindingContext = new NumerosViewModel(jogo);
         // The running count label is shown only for games allowing groups of more than ten
         // numbers.
-        lblCount.IsVisible = int.Parse(jogo.Jogo?.Modalidade?.MaxGroup ?? "0") > 10;
+        lblCount.IsVisible = int.Parse(jogo.Jogo?.Modalidade?.MaxGroup) > 10;
         lblCount.Text = "00";
         // By default the page starts with an empty selection; pass false to keep numbers already
         // chosen in the shared game data.
@@ -67,7 +65,6 @@ public partial class NumerosPage : ContentPage, IDisposable
         // buttons, refused once the grid already holds MaxBet buttons.
         WeakReferenceMessenger.Default.Register<AddNumber>(this, (_, message) =>
         {
-            if (viewModel is null) return;
             newBtn = new Button()
             {
                 Text = viewModel.Numero,
@@ -80,6 +77,7 @@ public partial class NumerosPage : ContentPage, IDisposable
                 Padding = new Thickness(7),
                 Margin = 2
             };
+            if (viewModel is null) return;
             if (viewModel.DadoJogo.Jogo.Modalidade is null) return;
             if (gridNumeros.Children.Count + 1 > int.Parse(viewModel.DadoJogo.Jogo.Modalidade.MaxBet))
             {

@@ -10,7 +10,6 @@ public partial class RepetirPulePage : ContentPage, IDisposable
     public RepetirPulePage()
     {
         InitializeComponent();
-        Title = App.msg.GetValueOrDefault(App.EnumOf(App.MSGS.REPETIR_PULE));
         // The QR-code button starts hidden and disabled in XAML; both flags follow the
         // ShowAltQrCode setting so the button is never visible without being usable.
         qrCodeStack.IsEnabled = qrCodeStack.IsVisible = MelsaBex.Shared.frame.config.ShowAltQrCode;

@@ -6,10 +6,11 @@ namespace MelsaBex.View.KeyBoards
     public partial class ValorJogoPage : IDisposable
     {
         /// <summary>
-        /// The stake of the sale in progress.
+        /// Sets no BindingContext, so bound fields and commands stay empty.
         /// </summary>
-        public ValorJogoPage() : this(JogosMenuPage.DadosTempStored)
+        public ValorJogoPage()
         {
+            this.InitializeComponent();
         }
 
         public ValorJogoPage(TempStored jogo)

@@ -8,10 +8,11 @@ namespace MelsaBex.View.KeyBoards;
 public partial class ValorValePage : ContentPage, IDisposable
 {
     /// <summary>
-    /// The vale of the sale in progress.
+    /// Sets no BindingContext, so page bindings stay empty until one is assigned.
     /// </summary>
-    public ValorValePage() : this(JogosMenuPage.DadosTempStored)
+    public ValorValePage()
     {
+        InitializeComponent();
     }
 
     public ValorValePage(TempStored dadoJogo)

@@ -222,7 +222,7 @@ namespace MelsaBex.ViewModel.KeyBoards
                 // Any single accepted-limit rule that is exceeded rejects the whole stake.
                 foreach (AceitosModel acc in aceitos)
                 {
-                    if (IsMaxAccepted(DadoJogo.Jogo.Modalidade.AcceptType, acc.MaxAccepted, DadoJogo.Jogo.Valor, DadoJogo.Jogo.NumberOnGrid.Count, DadoJogo.Jogo.SpecialMod?.ColFin ?? 0, DadoJogo.Jogo.SpecialMod?.ColIni ?? 0))
+                    if (IsMaxAccepted(DadoJogo.Jogo.Modalidade.AcceptType, acc.MaxAccepted, DadoJogo.Jogo.Valor, DadoJogo.Jogo.NumberOnGrid.Count, DadoJogo.Jogo.SpecialMod.ColFin, DadoJogo.Jogo.SpecialMod.ColIni))
                     {
                         DependencyService.Get<IUserDialogs>().SnackbarShow(
                             App.msgErr.GetValueOrDefault(App.ErrEnumOf(App.ErrMSGS.VALOR_NAO_PERMITIDO)),

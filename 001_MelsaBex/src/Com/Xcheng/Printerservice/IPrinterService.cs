@@ -12,7 +12,7 @@ using AndroidString = Java.Lang.String;
 namespace Com.Xcheng.Printerservice
 {
     /// <summary>
-    /// Marker interface for the terminal's printer service. Obtain it from
+    /// The terminal's printer service: the print calls that its Stub and Proxy carry. Obtain it from
     /// IPrinterServiceStub.AsInterface using the binder returned when binding to the service.
     /// </summary>
     public partial interface IPrinterService : IInterface
