@@ -82,10 +82,10 @@ namespace MelsaBex
         {
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                // The session is the logged-in seller's: on the set-up and password pages there is none.
-                if (Microsoft.Maui.Controls.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is InitialCodePage or PasswordKeyboardPage) return;
-                await PopPopupAsync();
                 var nav = Microsoft.Maui.Controls.Application.Current.MainPage.Navigation;
+                // The session is the logged-in seller's: on the set-up and password pages there is none.
+                if (nav.NavigationStack.LastOrDefault() is InitialCodePage or PasswordKeyboardPage) return;
+                await PopPopupAsync();
         
                 // The password page is pushed first so the stack is never empty while the other
                 // pages are removed; any page of that type, older ones included, stays.
