@@ -15,12 +15,7 @@ public class AfterSaleTests
     /// <summary>A set-up terminal, logged in, with the ESC/POS printer connected, on the games menu.</summary>
     static AndroidDevice GamesMenu(string dir)
     {
-        var device = DeviceScreen.SetUp(dir);
-        device.KeyIn("1234");
-        device.Tap("[button] MANUTENCAO");
-        device.Tap("[button] IMPRESSORA");
-        device.Tap("[item] Escpos (Golink, Sunmi, Gertec e outros POS)");
-        device.Tap("[item] MPT-II | 00:11:22:33:44:55");
+        var device = DeviceScreen.WithPrinter(dir);
         Assert.Contains("== JogosMenuPage", device.Tap("[button] JOGOS"));
         return device;
     }

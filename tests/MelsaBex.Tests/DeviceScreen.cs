@@ -35,4 +35,16 @@ static class DeviceScreen
             screen = device.Input("wait 0.5");
         return device;
     }
+
+    /// <summary>A terminal set up and logged in, with the ESC/POS printer (the bonded MPT-II) paired, on the main menu.</summary>
+    public static AndroidDevice WithPrinter(string dataDir)
+    {
+        var device = SetUp(dataDir);
+        device.KeyIn("1234");
+        device.Tap("[button] MANUTENCAO");
+        device.Tap("[button] IMPRESSORA");
+        device.Tap("[item] Escpos (Golink, Sunmi, Gertec e outros POS)");
+        Assert.Contains("== MainMenu", device.Tap("[item] MPT-II | 00:11:22:33:44:55"));
+        return device;
+    }
 }

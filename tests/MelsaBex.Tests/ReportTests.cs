@@ -21,18 +21,6 @@ public class ReportTests
         return device.Input($"date {picker} {date:yyyy-MM-dd}");
     }
 
-    /// <summary>A logged-in terminal with the ESC/POS printer connected, on the main menu.</summary>
-    static AndroidDevice WithPrinter(string dir)
-    {
-        var device = DeviceScreen.SetUp(dir);
-        device.KeyIn("1234");
-        device.Tap("[button] MANUTENCAO");
-        device.Tap("[button] IMPRESSORA");
-        device.Tap("[item] Escpos (Golink, Sunmi, Gertec e outros POS)");
-        Assert.Contains("== MainMenu", device.Tap("[item] MPT-II | 00:11:22:33:44:55"));
-        return device;
-    }
-
     /// <summary>Sells and prints a ticket of one MILHAR 1ao5 game on random numbers, R$ 10,00; back on the main menu.</summary>
     static void Sell(AndroidDevice device, DateTime draw, int numbers, params string[] lotteries)
     {
@@ -64,7 +52,7 @@ public class ReportTests
     {
         var dir = Repo.NewDataDir();
         using var host = new LotteryHost();
-        using var device = WithPrinter(dir);
+        using var device = DeviceScreen.WithPrinter(dir);
         var draw = Next(DayOfWeek.Wednesday);
         Sell(device, draw, 10, "PT 14:20", "PTV 16:20");
         Sell(device, draw, 10, "PT 14:20", "PTV 16:20");
@@ -120,7 +108,7 @@ public class ReportTests
             .Replace("pos_config|HoldPrize|0", "pos_config|HoldPrize|1"));
         var dir = Repo.NewDataDir();
         using var host = new LotteryHost("--tables", tables);
-        using var device = WithPrinter(dir);
+        using var device = DeviceScreen.WithPrinter(dir);
         var draw = Next(DayOfWeek.Wednesday);
         Sell(device, draw, 1, "PT 14:20");
         var ticket = Printed(dir).Order().Last();

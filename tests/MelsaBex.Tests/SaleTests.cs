@@ -56,12 +56,7 @@ public class SaleTests
     {
         var dir = Repo.NewDataDir();
         using var host = new LotteryHost();
-        using var device = DeviceScreen.SetUp(dir);
-        device.KeyIn("1234");
-        device.Tap("[button] MANUTENCAO");
-        device.Tap("[button] IMPRESSORA");
-        device.Tap("[item] Escpos (Golink, Sunmi, Gertec e outros POS)");
-        Assert.Contains("== MainMenu", device.Tap("[item] MPT-II | 00:11:22:33:44:55"));
+        using var device = DeviceScreen.WithPrinter(dir);
         device.Tap("[button] JOGOS");
         device.Tap("[button] EMISSAO DE PULE");
 
