@@ -92,7 +92,9 @@ namespace MelsaBex
                 Settings.FirstRun = true;
                 LogMessages.ReportError(ex, DebugMessages.Error_App);
                 // MainPage is assigned on the main thread after the cache clear finishes, so the
-                // setup page only appears once the cache clear has completed.
+                // setup page only appears once the cache clear has completed; until then the window
+                // shows a blank page.
+                MainPage = new ContentPage();
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
                     var userDialogs = DependencyService.Get<IUserDialogs>();

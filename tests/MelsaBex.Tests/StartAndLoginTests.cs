@@ -19,6 +19,8 @@ public class StartAndLoginTests
         var screen = device.Tap("[button] 2");
         Assert.Contains("[entry] 12", screen);
         Assert.Contains("[entry] 1", device.Tap("[button] leftarrow"));
+        // No logo is stored before the set-up: the tickets' logo snapshot reads none.
+        Assert.Null(new Model.LogoModel().GetLogoData());
     }
 
     [Fact]
@@ -36,6 +38,15 @@ public class StartAndLoginTests
         }
         using var again = new AndroidDevice(dir);
         Assert.Contains("== PasswordKeyboardPage", again.Screen());
+    }
+
+    [Fact]
+    public void AStartThatFailsShowsTheSetUpPage()
+    {
+        var dir = Repo.NewDataDir();
+        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "files")).FullName, "Dorsanor"), "not a database");
+        using var device = new AndroidDevice(dir);
+        Assert.Contains("== InitialCodePage", device.Screen());
     }
 
     [Fact]

@@ -25,12 +25,11 @@ namespace MelsaBex.Model
         }
 
         /// <summary>
-        /// Throws NullReferenceException when the code is not in the table, because Find then
-        /// returns null.
+        /// Null when the code is not in the table.
         /// </summary>
         public string Get(int id)
         {
-            return LocalDatabaseAccess.SQLiteConn.Find<IsoErrorsModel>(id).ErrMessage;
+            return LocalDatabaseAccess.SQLiteConn.Find<IsoErrorsModel>(id)?.ErrMessage;
         }
 
         public List<IsoErrorsModel> GetAll()

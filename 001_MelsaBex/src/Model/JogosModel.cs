@@ -5,13 +5,10 @@ using System.Linq;
 
 namespace MelsaBex.Model
 {
-    /// <summary>
-    /// No primary key, so Find in Get cannot look rows up by JogoId.
-    /// </summary>
     [Table("jogos")]
     public class JogosModel
     {
-        public int JogoId { get; set; }
+        [PrimaryKey] public int JogoId { get; set; }
         public int ModalidadeId { get; set; }
         public int Valor { get; set; }
         public string Colocacao { get; set; }
@@ -31,9 +28,6 @@ namespace MelsaBex.Model
             return LocalDatabaseAccess.SQLiteConn.Table<JogosModel>().ToList();
         }
 
-        /// <summary>
-        /// Find needs a primary key, which this table does not declare.
-        /// </summary>
         public JogosModel Get(int id)
         {
             return LocalDatabaseAccess.SQLiteConn.Find<JogosModel>(id);

@@ -24,8 +24,8 @@ namespace MelsaBex.Model
 
         public string GetLogoData()
         {
-            // Throws NullReferenceException when the table is empty.
-            return LocalDatabaseAccess.SQLiteConn.Table<LogoModel>().FirstOrDefault().LogoData;
+            // Null when the table is empty.
+            return LocalDatabaseAccess.SQLiteConn.Table<LogoModel>().FirstOrDefault()?.LogoData;
         }
     }
 }

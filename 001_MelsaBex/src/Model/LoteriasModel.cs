@@ -5,13 +5,10 @@ using System.Linq;
 
 namespace MelsaBex.Model
 {
-    /// <summary>
-    /// Id is not declared as primary key, so Update has no key to match rows on.
-    /// </summary>
     [Table("loterias")]
     public class LoteriasModel
     {
-        public int Id { get; set; }
+        [PrimaryKey] public int Id { get; set; }
         public string Desc { get; set; }
         /// <summary>
         /// One flag per weekday tells on which days this draw runs.
@@ -58,9 +55,6 @@ namespace MelsaBex.Model
             LocalDatabaseAccess.SQLiteConn.CreateTable<LoteriasModel>();
         }
 
-        /// <summary>
-        /// Without a primary key on this type Update cannot find the row to change.
-        /// </summary>
         public void Update(LoteriasModel lot)
         {
             LocalDatabaseAccess.SQLiteConn.Update(lot);
@@ -82,8 +76,7 @@ namespace MelsaBex.Model
         }
 
         /// <summary>
-        /// Returns null when no lottery has this Id; if Ids repeat, only the first match is
-        /// returned.
+        /// Returns null when no lottery has this Id.
         /// </summary>
         public LoteriasModel Get(int id)
         {

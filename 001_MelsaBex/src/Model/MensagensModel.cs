@@ -25,12 +25,11 @@ namespace MelsaBex.Model
         }
 
         /// <summary>
-        /// Throws NullReferenceException when the code is not in the table, because Find then
-        /// returns null.
+        /// Null when the code is not in the table.
         /// </summary>
         public string GetMsgById(int id)
         {
-            return LocalDatabaseAccess.SQLiteConn.Find<MensagensModel>(id).MsgDesc;
+            return LocalDatabaseAccess.SQLiteConn.Find<MensagensModel>(id)?.MsgDesc;
         }
 
         public List<MensagensModel> GetAll()
