@@ -5,30 +5,58 @@ using iso8583;
 
 namespace MelsaBex.Tests;
 
-/// <summary>The set-up against a host whose replies do not match the request.</summary>
+/// <summary>Replies that do not match the request: at set-up, and for a set-up terminal.</summary>
 [Collection("device")]
 public class SetUpRepliesTests
 {
     [Fact]
-    public void AReplyWithAnotherNsuIsRefusedAndTheTerminalStaysNotSetUp()
+    public void AReplyWithAnotherCodeNsuOrSerialIsRefusedAndTheTerminalStaysNotSetUp()
     {
-        var listener = new TcpListener(IPAddress.Loopback, LotteryHost.Port);
-        listener.Start();
-        var replies = Task.Run(() => AnswerWithField11(listener, "990000"));
-        var dir = Repo.NewDataDir();
-        using (var device = new AndroidDevice(dir))
+        // Fields 3 (processing code), 11 (NSU) and 43 (serial number) each checked on their own.
+        foreach (var (field, value) in new[] { (3, "990000"), (11, "990000"), (43, "ZZZZZZZZZZ") })
         {
-            var screen = device.KeyIn("123456");
-            Assert.Contains("== InitialCodePage", screen);
+            using var listener = new TcpListener(IPAddress.Loopback, LotteryHost.Port);
+            listener.Start();
+            var replies = Task.Run(() => Answer(listener, reply => reply.setFieldValue(field, value)));
+            var dir = Repo.NewDataDir();
+            using (var device = new AndroidDevice(dir))
+            {
+                var screen = device.KeyIn("123456");
+                Assert.Contains("== InitialCodePage", screen);
+            }
+            listener.Stop();
+            Assert.NotEmpty(replies.Result);
+            using var again = new AndroidDevice(dir);
+            Assert.Contains("== InitialCodePage", again.Screen());
         }
-        listener.Stop();
-        Assert.NotEmpty(replies.Result);
-        using var again = new AndroidDevice(dir);
-        Assert.Contains("== InitialCodePage", again.Screen());
     }
 
-    /// <summary>Answers each request as a host would, but with field 11 set to another value.</summary>
-    static List<string> AnswerWithField11(TcpListener listener, string nsu)
+    [Fact]
+    public void AReplyForAnotherTerminalIsRefusedAndKeepsTheTerminalId()
+    {
+        AndroidDevice device;
+        using (new LotteryHost())
+            device = DeviceScreen.SetUp(Repo.NewDataDir());
+        using (device)
+        {
+            device.KeyIn("1234");
+            var terminal = new Model.ConfigModel().Get().TerminalId;
+            using var listener = new TcpListener(IPAddress.Loopback, LotteryHost.Port);
+            listener.Start();
+            var replies = Task.Run(() => Answer(listener, reply => reply.setFieldValue(41, "99999999")));
+            device.Tap("[button] RELATORIOS");
+            device.Tap("[button] FOLHINHA");
+            device.Tap("[button] CONCLUIR");
+            var screen = device.KeyIn("1");
+            listener.Stop();
+            Assert.NotEmpty(replies.Result);
+            Assert.DoesNotContain("== ImprimirPage", screen);
+            Assert.Equal(terminal, new Model.ConfigModel().Get().TerminalId);
+        }
+    }
+
+    /// <summary>Answers each request as a host would (fields 3, 11, 41, 42 and 43 echoed), then changed.</summary>
+    static List<string> Answer(TcpListener listener, Action<isoMessage> change)
     {
         var seen = new List<string>();
         try
@@ -46,11 +74,11 @@ public class SetUpRepliesTests
                 seen.Add(request.getFieldValue(3));
                 var reply = new isoMessage();
                 reply.setFieldValue(0, (int.Parse(request.getFieldValue(0)) + 10).ToString("D4"));
-                reply.setFieldValue(3, request.getFieldValue(3));
-                reply.setFieldValue(11, nsu);
+                foreach (var field in new[] { 3, 11, 41, 42, 43 })
+                    reply.setFieldValue(field, request.getFieldValue(field));
                 reply.setFieldValue(39, "00");
-                reply.setFieldValue(43, request.getFieldValue(43));
                 reply.setFieldValue(63, "footer|X\n");
+                change(reply);
                 stream.Write(reply.packForTransmission());
             }
         }

@@ -72,6 +72,8 @@ public class SocketConnection
     // Counts bytes of the 2-byte length header read so far, so a header split across two reads is
     // still assembled.
     int bytesReceived = 0;
+    // The socket's ReceiveTimeout does not reach async reads, so the whole reply gets TIMEOUT_RECEIVE here.
+    using var cts = new CancellationTokenSource(TIMEOUT_RECEIVE);
 
     int bytesRead;
     do
@@ -79,7 +81,7 @@ public class SocketConnection
       try
       {
         // Reads only the header bytes still missing, never into the message body.
-        bytesRead = await _stream.ReadAsync(bcdSize, bytesReceived, 2 - bytesReceived);
+        bytesRead = await _stream.ReadAsync(bcdSize, bytesReceived, 2 - bytesReceived, cts.Token);
         // Zero bytes means the host closed the connection before the header was complete.
         if (bytesRead == 0) return false;
         bytesReceived += bytesRead;
@@ -144,7 +146,7 @@ public class SocketConnection
       {
         // lenBuffer is what remains of the declared size, so each read asks only for the missing
         // tail at offset bytesReceived.
-        bytesRead = await _stream.ReadAsync(buffer, bytesReceived, lenBuffer);
+        bytesRead = await _stream.ReadAsync(buffer, bytesReceived, lenBuffer, cts.Token);
         // A closed stream before the declared size arrived is treated as failure; a zero size
         // never reaches this return.
         if (bytesRead == 0 && lenBuffer > 0) return false;
