@@ -36,8 +36,8 @@ public class PrintingTests
     }
 
     /// <summary>
-    /// A ticket as the preview page draws it: 576 wide on a 1200-row canvas, text down to row 400; the bar at
-    /// row 1000 lies below the crop (400 + 150) and must never be printed.
+    /// A ticket as the preview page draws it: 576 wide on a 1200-row canvas, text down to row 400 (one line in
+    /// red); the bar at row 1000 lies below the crop (400 + 150) and must never be printed.
     /// </summary>
     static SKBitmap Ticket()
     {
@@ -47,6 +47,8 @@ public class PrintingTests
         using var ink = new SKPaint { Color = SKColors.Black };
         canvas.DrawRect(20, 20, 536, 60, ink);
         canvas.DrawRect(20, 340, 300, 60, ink);
+        using var red = new SKPaint { Color = SKColors.Red };
+        canvas.DrawRect(20, 200, 536, 60, red);
         canvas.DrawRect(0, 1000, 576, 20, ink);
         return bmp;
     }
@@ -120,6 +122,7 @@ public class PrintingTests
         Assert.Equal(2, tickets.Length);
         using var bmp = SKBitmap.Decode(tickets[0]);
         Assert.Equal((384, 366), (bmp.Width, bmp.Height));
+        Assert.False(bmp.Pixels.Any(p => p.Red != p.Blue), "a colour was printed as it is, not in black or white");
     }
 
     [Fact]

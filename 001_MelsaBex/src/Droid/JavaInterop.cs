@@ -45,12 +45,19 @@ namespace MelsaBex.Droid
 
                 // Class names use JNI slash form, so the Java package segments are separated by
                 // '/' rather than '.'.
+                // FindClass gives a global reference, which is deleted once the call is done.
                 IntPtr classRef = JNIEnv.FindClass($"dorsanor/dorsanor/{className}");
+                try
+                {
+                    IntPtr methodId = JNIEnv.GetStaticMethodID(classRef, "Print", methodDescriptor);
 
-                IntPtr methodId = JNIEnv.GetStaticMethodID(classRef, "Print", methodDescriptor);
-
-                // Chama o método Java
-                JNIEnv.CallStaticVoidMethod(classRef, methodId, methodParams);
+                    // Chama o método Java
+                    JNIEnv.CallStaticVoidMethod(classRef, methodId, methodParams);
+                }
+                finally
+                {
+                    JNIEnv.DeleteGlobalRef(classRef);
+                }
                 return true;
             }
             catch (Java.Lang.Exception jex)

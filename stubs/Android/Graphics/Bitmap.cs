@@ -85,7 +85,21 @@ namespace Android.Graphics
     {
         internal float[] Values { get; } = { 1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 1, 0 };
 
+        public ColorMatrix() { }
+        public ColorMatrix(float[] src) => Set(src);
+
         public void Set(float[] src) => Array.Copy(src, Values, 20);
+
+        /// <summary>This matrix followed by <paramref name="post"/>: post × this, rows of 4 factors and an offset.</summary>
+        public void PostConcat(ColorMatrix post)
+        {
+            var a = post.Values;
+            var b = (float[])Values.Clone();
+            for (var i = 0; i < 4; i++)
+                for (var j = 0; j < 5; j++)
+                    Values[i * 5 + j] = a[i * 5] * b[j] + a[i * 5 + 1] * b[5 + j] + a[i * 5 + 2] * b[10 + j] + a[i * 5 + 3] * b[15 + j]
+                        + (j == 4 ? a[i * 5 + 4] : 0);
+        }
 
         public void SetSaturation(float sat)
         {

@@ -30,6 +30,9 @@ namespace Android.Runtime
             return i + 1;
         }
 
+        /// <summary>The stand-in keeps no references: nothing to release.</summary>
+        public static void DeleteGlobalRef(IntPtr jobject) { }
+
         public static IntPtr GetStaticMethodID(IntPtr jclass, string name, string signature)
         {
             if (name != "Print" || signature != PrintSignature)

@@ -9,7 +9,7 @@ namespace Microsoft.Maui.Controls.Compatibility.Hosting
 
 namespace Microsoft.Maui.Controls.Compatibility.Platform.Android
 {
-    public interface IVisualElementRenderer
+    public interface IVisualElementRenderer : IDisposable
     {
         global::Android.Views.View View { get; }
     }
@@ -23,6 +23,7 @@ namespace Microsoft.Maui.Controls.Compatibility.Platform.Android
         sealed class Renderer(global::Android.Views.View view) : IVisualElementRenderer
         {
             public global::Android.Views.View View { get; } = view;
+            public void Dispose() => View.Dispose();
         }
     }
 }

@@ -104,7 +104,8 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
 
             using (Stream outputStream = resolver.OpenOutputStream(externalUri))
             {
-                outputStream.Write(data, 0, data.Length);
+                if (typeToSend != "png")
+                    outputStream.Write(data, 0, data.Length);
 
                 if (typeToSend == "png")
                 {
@@ -123,16 +124,18 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                 resolver.Update(externalUri, contentValues, null, null);
             }
         }
+        bitmap?.Recycle();
     }
 
     public void SendWhatsappFile(string fileName, string type, string num = "")
     {
+        Android.Database.ICursor cursor = null;
         try
         {
             // Usa o ContentResolver para localizar a URI passando as aspas de proteção no filtro WHERE
             Android.Content.ContentResolver resolver = MainActivity.Instance.ContentResolver;
             // The name goes in as a selection argument for "?", never spliced into the WHERE text.
-            Android.Database.ICursor cursor = resolver.Query(
+            cursor = resolver.Query(
                 Android.Provider.MediaStore.Downloads.ExternalContentUri,
                 null,
                 $"{Android.Provider.MediaStore.IMediaColumns.DisplayName} = ?",
@@ -169,13 +172,14 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
             {
                 LogMessages.WriteError(MelsaBex.Resources.Strings.DebugMessages.Error_ImageWpp);
             }
-
-            if (cursor != null)
-                cursor.Close();
         }
         catch (System.Exception e)
         {
             LogMessages.WriteError(e, MelsaBex.Resources.Strings.DebugMessages.Error_ShareWpp);
+        }
+        finally
+        {
+            cursor?.Close();
         }
     }
 
@@ -306,7 +310,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
             }
 
             // The whole file is held in memory; both following paths write it out from this array.
-            data = typeToSend == "pdf" ? ConvertBitmapToPdfByteArray(bmp, yIndex, textPaint) : bmpCutted.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+            data = typeToSend == "pdf" ? ConvertBitmapToPdfByteArray(bmpCutted, yIndex, textPaint) : bmpCutted.Encode(SKEncodedImageFormat.Png, 100).ToArray();
 
             if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.UpsideDownCake)
             {
@@ -714,7 +718,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
         if (!await CheckBluetoothPermissions())
             return new List<Android.Bluetooth.BluetoothDevice>();
 
-        EnableBluetoothAdapter();
+        await EnableBluetoothAdapter();
 
         // The result holds only already-paired devices; no discovery is run.
         return bluetoothAdapter == null ? new List<Android.Bluetooth.BluetoothDevice>() : bluetoothAdapter.BondedDevices.ToList();

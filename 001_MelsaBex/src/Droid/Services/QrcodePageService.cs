@@ -35,8 +35,9 @@ public class QrcodePageService : IQrcodePageService
             QrcodePage.Parent = Microsoft.Maui.Controls.Application.Current.MainPage;
             QrcodePage.Layout(new Microsoft.Maui.Graphics.Rect(0, 0, Microsoft.Maui.Controls.Application.Current.MainPage.Width, Microsoft.Maui.Controls.Application.Current.MainPage.Height));
 
-            // Each call builds a new renderer and dialog and overwrites the fields without
-            // dismissing the previous dialog.
+            // Each call builds a new renderer and dialog; a dialog still showing from an earlier call is
+            // dismissed first.
+            _dialog?.Dismiss();
             _renderer = Microsoft.Maui.Controls.Compatibility.Platform.Android.Platform.CreateRendererWithContext(QrcodePage, activity);
             _nativeView = _renderer.View;
 
@@ -96,6 +97,7 @@ public class QrcodePageService : IQrcodePageService
 
             if (_renderer != null)
             {
+                _renderer.Dispose();
                 _renderer = null;
             }
         });

@@ -171,6 +171,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -189,6 +190,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -207,6 +209,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -223,6 +226,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }

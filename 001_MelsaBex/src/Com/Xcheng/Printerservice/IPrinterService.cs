@@ -407,6 +407,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -468,6 +469,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -485,6 +487,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -504,6 +507,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -522,6 +526,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -543,6 +548,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -565,6 +571,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -593,6 +600,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -621,6 +629,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -644,6 +653,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -664,6 +674,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -682,6 +693,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -702,6 +714,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }
@@ -765,6 +778,7 @@ namespace Com.Xcheng.Printerservice
                 } 
                 finally 
                 {
+                    _reply.Recycle ();
                     _data.Recycle ();
                 }
             }

@@ -62,7 +62,7 @@ namespace MelsaBex.Droid.Services.Printers
                 var buffer = new byte[1];
                 using (var cts = new CancellationTokenSource(TimeSpan.FromSeconds(3)))
                 {
-                    int readCount = await _inputStream.ReadAsync(buffer, 0, buffer.Length, cts.Token);
+                    int readCount = await _inputStream.ReadAsync(buffer, 0, buffer.Length, cts.Token).WaitAsync(cts.Token);
 
                     if (readCount > 0)
                     {

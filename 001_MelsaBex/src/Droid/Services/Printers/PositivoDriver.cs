@@ -239,16 +239,16 @@ public class PositivoDriver
         matrix.SetSaturation(0);
         var scale = 255f;
         // Each channel is multiplied by 255 and shifted by -128*255, so values at or below 128
-        // clamp to 0 and higher ones to 255, leaving pure black or white. The Set call replaces
-        // the earlier saturation matrix.
+        // clamp to 0 and higher ones to 255, leaving pure black or white. PostConcat applies this
+        // after the saturation matrix, so the threshold works on the grey value.
         var translate = -128f * scale;
         
-        matrix.Set(new float[] {
+        matrix.PostConcat(new ColorMatrix(new float[] {
             scale, 0, 0, 0, translate,
             0, scale, 0, 0, translate,
             0, 0, scale, 0, translate,
             0, 0, 0, 1, 0
-        });
+        }));
 
         var paint = new Paint();
         paint.SetColorFilter(new ColorMatrixColorFilter(matrix));
