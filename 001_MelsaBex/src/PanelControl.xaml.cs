@@ -54,6 +54,6 @@ public partial class PanelControl : ContentView
 
     ~PanelControl()
     {
-        BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
     }
 }

@@ -51,6 +51,18 @@ public class SaleTests
         return device.Input($"date {picker} {date:yyyy-MM-dd}");
     }
 
+    /// <summary>One MILHAR 1P game on 1234, R$ 1,00, for next Wednesday's PT 14:20; the screen after CONCLUIR.</summary>
+    static string OneGameOnPt(AndroidDevice device)
+    {
+        Numbers(device, "MILHAR", "1", "1234");
+        device.Tap("[button] OK");
+        device.KeyIn("100");
+        device.Tap("[button] CONCLUIR");
+        SetDate(device, Next(DayOfWeek.Wednesday));
+        device.Tap("[button] PT 14:20");
+        return device.Tap("[button] CONCLUIR");
+    }
+
     [Fact]
     public void SaleOfTwoGamesWithAValeOnTwoLotteriesIsPrintedConfirmedAndSaved()
     {
@@ -102,9 +114,33 @@ public class SaleTests
     }
 
     [Fact]
+    public void TicketSharedFromAnAndroid11DeviceIsOnePngInDownloads()
+    {
+        var dir = Repo.NewDataDir();
+        using var host = new LotteryHost();
+        using var device = SalePage(dir);
+        OneGameOnPt(device);
+        Android.OS.Build.VERSION.SdkInt = Android.OS.BuildVersionCodes.R;
+        try
+        {
+            Assert.Contains("package=com.whatsapp", device.Tap("[button] WHATSAPP"));
+        }
+        finally
+        {
+            Android.OS.Build.VERSION.SdkInt = Android.OS.BuildVersionCodes.LollipopMr1;
+        }
+        var png = File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(dir, "Download"), "Ticket-*.png")));
+        Assert.Single(Regex.Matches(System.Text.Encoding.Latin1.GetString(png), "IEND"));
+    }
+
+    [Fact]
     public void StakeOverTheAcceptedLimitIsRefusedAndNothingIsSent()
     {
-        using var host = new LotteryHost();
+        // CENTENA checked on its whole amount (AcceptType 1), MILHAR per number and position (2).
+        var tables = Path.Combine(Repo.NewDataDir(), "tables.txt");
+        File.WriteAllText(tables, File.ReadAllText(Path.Combine(Repo.Root, "stubs", "LotteryHost", "tables.txt"))
+            .Replace("modalidades|2|CENTENA|CENTENA|1|1|10|3|3|2|", "modalidades|2|CENTENA|CENTENA|1|1|10|3|3|1|"));
+        using var host = new LotteryHost("--tables", tables);
         using var device = SalePage(Repo.NewDataDir());
         Numbers(device, "MILHAR", "1", "1234");
         device.Tap("[button] OK");
@@ -114,6 +150,14 @@ public class SaleTests
         Assert.Contains("== ValorJogoPage", screen);
         device.Tap("[button] cancel");
         Assert.Contains("== ValesPage", device.KeyIn("100000"));
+
+        // A CENTENA 1ao5 vale is held to its own modality's rule: R$ 1.000,01 in all is over the limit.
+        device.Tap("[button] + VALES");
+        device.Tap("[button] CENTENA");
+        device.KeyIn("15");
+        screen = device.KeyIn("100001");
+        Assert.Contains("* snackbar [RED] VALOR NAO PERMITIDO", screen);
+        Assert.Contains("== ValorValePage", screen);
         Assert.DoesNotContain(host.Lines(), l => l.Contains("0200"));
     }
 
@@ -130,13 +174,7 @@ public class SaleTests
             var tables = Path.Combine(Repo.NewDataDir(), "tables.txt");
             File.WriteAllText(tables, shipped.Replace("loterias|3|PT 14:20|1|1|1|1|1|1|1|", "loterias|3|PT 14:20|0|0|0|0|0|0|0|"));
             using var host = new LotteryHost("--tables", tables);
-            Numbers(device, "MILHAR", "1", "1234");
-            device.Tap("[button] OK");
-            device.KeyIn("100");
-            device.Tap("[button] CONCLUIR");
-            SetDate(device, Next(DayOfWeek.Wednesday));
-            device.Tap("[button] PT 14:20");
-            var screen = device.Tap("[button] CONCLUIR");
+            var screen = OneGameOnPt(device);
             Assert.Contains("* snackbar [RED] LOTERIA ENCERRADA", screen);
             Assert.Contains("== LoteriaJogoPage", screen);
             Assert.Contains(host.Lines(), l => l.StartsWith("RSP 0210") && l.Contains("39=71"));

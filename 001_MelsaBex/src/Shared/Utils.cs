@@ -350,7 +350,7 @@ public class Utils:ViewModelBase,IDisposable
             var scrollView = new ScrollView
             {
                 Orientation = ScrollOrientation.Vertical,
-                WidthRequest = PVar.screenSize.Width
+                WidthRequest = PVar.screenSize.Width / PVar.screenSize.Density
             };
             canvasView.WidthRequest = width;
             canvasView.Parent = scrollView;

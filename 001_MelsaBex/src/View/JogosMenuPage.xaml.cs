@@ -73,7 +73,7 @@ public partial class JogosMenuPage : ContentPage, IDisposable
 
     ~JogosMenuPage()
     {
-        this.BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => this.BindingContext = null);
         Dispose(false);
     }
 

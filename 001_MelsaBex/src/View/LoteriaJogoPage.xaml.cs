@@ -15,7 +15,7 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
     private List<int> maxPlaceList;
     public LoteriaJogoPage(TempStored dados)
     {
-        wScreen = DeviceDisplay.MainDisplayInfo.Width;
+        wScreen = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
 
         InitializeComponent();
 

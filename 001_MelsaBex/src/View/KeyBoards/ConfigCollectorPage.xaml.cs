@@ -20,7 +20,7 @@ public partial class ConfigCollectorPage : ContentPage, IDisposable
     ~ConfigCollectorPage()
     {
         Dispose();
-        BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
     }
 
     public void Dispose() => GC.SuppressFinalize(this);

@@ -23,7 +23,7 @@ public partial class ConfigLancPage : ContentPage, IDisposable
     ~ConfigLancPage()
     {
         Dispose();
-        BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
     }
 
     public void Dispose() { GC.SuppressFinalize(this); }

@@ -16,7 +16,7 @@ public partial class InitialCodePage : ContentPage, IDisposable
     ~InitialCodePage()
     {
         Dispose();
-        BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
     }
 
     public void Dispose() { GC.SuppressFinalize(this); }

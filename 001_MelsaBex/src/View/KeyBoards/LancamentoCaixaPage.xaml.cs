@@ -17,7 +17,7 @@ namespace MelsaBex.View.KeyBoards
         ~LancamentoCaixaPage()
         {
             Dispose();
-            this.BindingContext = null;
+            MainThread.BeginInvokeOnMainThread(() => this.BindingContext = null);
         }
 
         /// <summary>

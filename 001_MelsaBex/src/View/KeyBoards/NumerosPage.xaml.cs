@@ -24,9 +24,13 @@ public partial class NumerosPage : ContentPage, IDisposable
 
     ~NumerosPage()
     {
-        // The finalizer also detaches the binding context and the touch-lock message registration.
-        Dispose(false);
-        BindingContext = null;
+        // The finalizer also detaches the binding context and the touch-lock message registration; the
+        // page's own work runs on the main thread, as UI work must.
+        MainThread.BeginInvokeOnMainThread(() =>
+        {
+            Dispose(false);
+            BindingContext = null;
+        });
         WeakReferenceMessenger.Default.Unregister<DisableTouch>(this);
     }
 
@@ -228,7 +232,7 @@ public partial class NumerosPage : ContentPage, IDisposable
                         // is refused and the entry cleared. The check is a substring test on the
                         // group text.
                         if (vm.DadoJogo.Jogo.Modalidade.AllowRepeat == "no" &&
-                            vm.DadoJogo.Jogo.NumberOnGrid.Last().Contains(e.NewTextValue))
+                            vm.DadoJogo.Jogo.NumberOnGrid.Last().Contains(newText))
                         {
                             DependencyService.Get<IUserDialogs>().SnackbarShow(
                                 DebugMessages.Dialog_InsertNumb,
@@ -237,7 +241,7 @@ public partial class NumerosPage : ContentPage, IDisposable
                             return;
                         }
 
-                        fbtn.Text += "." + e.NewTextValue;
+                        fbtn.Text += "." + newText;
                         var s = fbtn.Text;
                         var split = s.Split('.');
 
@@ -336,7 +340,6 @@ public partial class NumerosPage : ContentPage, IDisposable
     {
         var btn = (Button)sender;
         var vm = (NumerosViewModel)BindingContext;
-        VerifyKeyboard();
         --vm.QtdeNumero;
         gridNumeros.Children.Remove(btn);
         // Line breaks that word wrapping may put into the text are removed so the string matches
@@ -350,6 +353,7 @@ public partial class NumerosPage : ContentPage, IDisposable
         // Deleting any button closes the open group; the next number starts a new one.
         vm.TotalOnGroup = 0;
         heightChanged = false;
+        VerifyKeyboard();
         // Removing a number below MaxBet unlocks the keypad again.
         if (vm.QtdeNumero < int.Parse(vm.DadoJogo.Jogo.Modalidade.MaxBet))
         {

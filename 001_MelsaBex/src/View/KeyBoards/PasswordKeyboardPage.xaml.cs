@@ -24,7 +24,7 @@ public partial class PasswordKeyboardPage : IDisposable
         Dispose();
         if ((int)Android.OS.Build.VERSION.SdkInt > 23)
         {
-            BindingContext = null;
+            MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
         }
     }
 

@@ -19,7 +19,7 @@ public partial class RepetirPulePage : ContentPage, IDisposable
     ~RepetirPulePage()
     {
         Dispose();
-        BindingContext = null;
+        MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
     }
 
     public void Dispose()

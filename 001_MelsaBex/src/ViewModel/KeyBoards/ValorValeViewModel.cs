@@ -181,12 +181,11 @@ namespace MelsaBex.ViewModel.KeyBoards
                 DadoJogo.Vale.Valor = SwitchCada ?
                     int.Parse((decimal.Parse(val) * DadoJogo.Jogo.NumberOnGrid.Count).ToString()) :
                     int.Parse(decimal.Parse(val).ToString());
-                // The limits are looked up for the vale's modalidade, but AcceptType still comes
-                // from the main bet's modalidade.
+                // The limits and their AcceptType are those of the vale's modalidade.
                 aceitos = new AceitosModel().GetByMod(DadoJogo.Vale.ValeMod.Id);
                 foreach (AceitosModel acc in aceitos)
                 {
-                    if (IsMaxAccepted(DadoJogo.Jogo.Modalidade.AcceptType, acc.MaxAccepted, DadoJogo.Vale.Valor, DadoJogo.Jogo.NumberOnGrid.Count, DadoJogo.Vale.ColFin, DadoJogo.Vale.ColIni))
+                    if (IsMaxAccepted(DadoJogo.Vale.ValeMod.AcceptType, acc.MaxAccepted, DadoJogo.Vale.Valor, DadoJogo.Jogo.NumberOnGrid.Count, DadoJogo.Vale.ColFin, DadoJogo.Vale.ColIni))
                     {
                         DependencyService.Get<IUserDialogs>().SnackbarShow(
                             App.msgErr.GetValueOrDefault(App.ErrEnumOf(App.ErrMSGS.VALOR_NAO_PERMITIDO)),

@@ -13,7 +13,7 @@ namespace MelsaBex.View.KeyBoards.Card
 
         ~CartaoValorRecargaPage()
         {
-            BindingContext = null;
+            MainThread.BeginInvokeOnMainThread(() => BindingContext = null);
         }
 
         protected override bool OnBackButtonPressed()
