@@ -157,10 +157,9 @@ namespace MelsaBex.Shared
 
             var sessionTime = GetSafeInfo(() =>
             {
-                // Only Hours, Minutes and Seconds are shown, so a session of 1 day 2 hours is
-                // shown as "2h ...", without the days.
+                // Whole hours, days included: a session of 1 day 2 hours is shown as "26h ...".
                 TimeSpan timeRunning = DateTime.UtcNow - App.AppStart;
-                return $"{timeRunning.Hours}h {timeRunning.Minutes}m {timeRunning.Seconds}s";
+                return $"{(int)timeRunning.TotalHours}h {timeRunning.Minutes}m {timeRunning.Seconds}s";
             }, "SessionTime");
 
             var currentPage = GetSafeInfo(() => deviceService?.GetCurrentPageName(), "CurrentPage");

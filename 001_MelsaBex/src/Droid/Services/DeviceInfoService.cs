@@ -188,7 +188,7 @@ internal class DeviceInfoService : IDeviceInfoService
         {
             return GetCurrentPage(navPage.CurrentPage);
         }
-        if (page?.Navigation?.ModalStack.Count > 0)
+        if (page?.Navigation?.ModalStack.Count > 0 && page.Navigation.ModalStack.Last() != page)
         {
             return GetCurrentPage(page.Navigation.ModalStack.Last());
         }
