@@ -24,6 +24,8 @@ namespace MelsaBex
     public class MainActivity : MauiAppCompatActivity
     {
         public static MainActivity Instance;
+        /// <summary>The download receiver this activity registered; released when it is destroyed.</summary>
+        private showInstallOption installReceiver;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -57,6 +59,7 @@ namespace MelsaBex
                 {
                     RegisterReceiver(receiver, filter);
                 }
+                installReceiver = receiver;
          
                 // Set only after every step above succeeds; if one throws, Instance keeps its
                 // earlier value.
@@ -124,6 +127,8 @@ namespace MelsaBex
                 Instance = null;
             }
             DynamicAlertService.CurrentActivity = null;
+            if (installReceiver != null)
+                UnregisterReceiver(installReceiver);
             base.OnDestroy();
         }
     }

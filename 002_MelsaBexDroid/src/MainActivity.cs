@@ -45,6 +45,7 @@ namespace MelsaBex.Droid
         const int REPRINT = 3;
         const int REPORTS = 5;
         public static MainActivity Instance = null;
+        showInstallOption installReceiver;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             try
@@ -82,6 +83,7 @@ namespace MelsaBex.Droid
                 // Listens for finished downloads so the install option can be offered; the
                 // receiver lives for the activity.
                 RegisterReceiver(showInstallOption, new IntentFilter("android.intent.action.DOWNLOAD_COMPLETE"));
+                installReceiver = showInstallOption;
                 if ((int)Build.VERSION.SdkInt >= 23)
                 {
 
@@ -92,11 +94,12 @@ namespace MelsaBex.Droid
                     activity.Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 }
                 // Instance is set only after setup succeeds; any exception above leaves it null
-                // and is swallowed.
+                // and is reported.
                 Instance = this;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                LogMessages.ReportError(e, MelsaBex.Resources.Strings.DebugMessages.Error_MainActivity, nameof(OnCreate));
             }
         }
         public override void OnUserInteraction()
@@ -212,6 +215,8 @@ namespace MelsaBex.Droid
 
         protected override void OnDestroy()
         {
+            if (installReceiver != null)
+                UnregisterReceiver(installReceiver);
             base.OnDestroy();
             // Flushes buffered log events to the file before the activity goes away.
             Log.CloseAndFlush();

@@ -52,8 +52,34 @@ public class MaintenanceTests
     public void AHostRefusalShowsItsText()
     {
         using var device = LoggedIn();
-        using var host = new LotteryHost("--refuse", "80");
-        Assert.Contains("* snackbar [RED] SENHA INVALIDA", device.Tap("[button] INICIALIZACAO"));
+        using (new LotteryHost("--refuse", "80"))
+            Assert.Contains("* snackbar [RED] SENHA INVALIDA", device.Tap("[button] INICIALIZACAO"));
+
+        // A host that takes the connection and never answers: the wait ends (20 s) with an error.
+        var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, LotteryHost.Port);
+        silent.Start();
+        try
+        {
+            Assert.Contains("* snackbar [RED]", device.Tap("[button] INICIALIZACAO"));
+        }
+        finally
+        {
+            silent.Stop();
+        }
+    }
+
+    [Fact]
+    public void AProgressShownOverAnotherReplacesItAndDismissClosesIt()
+    {
+        using var device = new AndroidDevice(Repo.NewDataDir());
+        var alert = DependencyService.Get<Services.IDynamicAlertService>();
+        Application.Current!.Dispatcher.DispatchAsync(async () =>
+        {
+            await alert.Show("UM");
+            await alert.Show("DOIS");
+            alert.Dismiss();
+        }).GetAwaiter().GetResult();
+        Assert.DoesNotContain("== dialog", device.Input("wait 0.1"));
     }
 
     [Fact]
@@ -112,6 +138,8 @@ public class MaintenanceTests
     {
         using var device = LoggedIn();
         Assert.Contains("* snackbar [RED]", device.DownloadComplete(false));
-        Assert.Contains("* intent android.intent.action.VIEW file://", device.DownloadComplete(true));
+        var screen = device.DownloadComplete(true);
+        Assert.Contains("* intent android.intent.action.VIEW file://", screen);
+        Assert.Contains("GrantReadUriPermission, ClearTop, NewTask", screen);
     }
 }

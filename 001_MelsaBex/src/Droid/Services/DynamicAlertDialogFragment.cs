@@ -66,7 +66,7 @@ internal class DynamicAlertDialogFragment : DialogFragment
             dialog = new Dialog(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
             dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             dialog.SetCancelable(false);
-            dialog.SetCanceledOnTouchOutside(true);
+            dialog.SetCanceledOnTouchOutside(false);
             dialog.SetContentView(_nativeView);
             
             var window = dialog.Window;
@@ -92,8 +92,7 @@ internal class DynamicAlertDialogFragment : DialogFragment
         {
             var renderer = Microsoft.Maui.Controls.Compatibility.Platform.Android.Platform.CreateRendererWithContext(nativeView, Application.Context);
             _nativeView = renderer.View;
+            dialog?.SetContentView(_nativeView);
         });
-
-        dialog?.SetContentView(_nativeView);
     }
 }

@@ -67,7 +67,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
             await Dialog.Show(Resources.Strings.DebugMessages.Dialog_VerifyVersion);
             await Task.Delay(100);
 
-            var ret = IsLastVersionInstalled();
+            var ret = await Task.Run(IsLastVersionInstalled);
             switch (ret)
             {
                 case "yes":
@@ -87,6 +87,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                         await Dialog.Show(Resources.Strings.DebugMessages.Dialog_DownloadApp);
                         var MyApp = Android.App.Application.Context.ApplicationContext;
                         var appBytes = await new HttpClient().GetAsync(Preferences.Get("UpdateBaseUrl", "https://updates.example/") + "admaui.apk");
+                        appBytes.EnsureSuccessStatusCode();
                         var data = await appBytes.Content.ReadAsByteArrayAsync();
                         
                         Dialog.Dismiss();
@@ -189,7 +190,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
         
         var context = global::Android.App.Application.Context;
         if (context.GetSystemService(Context.InputMethodService) is InputMethodManager inputMethodManager && 
-            context is Android.App.Activity activity)
+            Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is Android.App.Activity activity)
         {
             var token = activity.CurrentFocus?.WindowToken;
             inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.None);

@@ -21,6 +21,7 @@ public class showInstallOption : BroadcastReceiver
     /// <param name="intent">Intent do download.</param>
     public override void OnReceive(Context context, Intent intent)
     {
+        Android.Database.ICursor cursor = null;
         try
         {
             var action = intent.Action;
@@ -30,7 +31,7 @@ public class showInstallOption : BroadcastReceiver
                 var query = new DownloadManager.Query();
                 var downloadId = extras.GetLong(DownloadManager.ExtraDownloadId);
                 query.SetFilterById(downloadId);
-                var cursor = ((DownloadManager)context.GetSystemService(Context.DownloadService)).InvokeQuery(query);
+                cursor = ((DownloadManager)context.GetSystemService(Context.DownloadService)).InvokeQuery(query);
                 if (cursor.MoveToFirst())
                 {
                     var status = cursor.GetInt(cursor.GetColumnIndex(DownloadManager.ColumnStatus));
@@ -38,16 +39,19 @@ public class showInstallOption : BroadcastReceiver
                     {
                         var downloadPath = Application.Context.GetExternalFilesDir(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
                         var apkPath = Path.Combine(downloadPath, "app.apk");
-                        var apkUri = Android.Net.Uri.Parse("file://" + apkPath);
+                        // From API 23 another app reads the file through the app's FileProvider, as in
+                        // FileConfigManager.UpdateApp.
+                        var apkUri = Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M
+                            ? Android.Net.Uri.Parse("file://" + apkPath)
+                            : AndroidX.Core.Content.FileProvider.GetUriForFile(context, "dorsanor.dorsanor.provider", new Java.IO.File(apkPath));
                         var downloadManager = (DownloadManager)Application.Context.GetSystemService(Context.DownloadService);
                         var installIntent = new Intent(Intent.ActionView);
                         intent.AddCategory(Intent.CategoryOpenable);
                         installIntent.SetFlags(ActivityFlags.ClearTop);
-                        installIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
-                        installIntent.SetFlags(ActivityFlags.NewTask);
+                        installIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                        installIntent.AddFlags(ActivityFlags.NewTask);
                         installIntent.SetDataAndType(apkUri, downloadManager.GetMimeTypeForDownloadedFile(downloadId));
                         context.StartActivity(installIntent);
-                        context.UnregisterReceiver(this);
                     }
                     else if (status == (int)DownloadStatus.Failed)
                     {
@@ -61,6 +65,10 @@ public class showInstallOption : BroadcastReceiver
             DependencyService.Get<IUserDialogs>().SnackbarShow(DebugMessages.Dialog_UpdError, 3, 0);
             LogMessages.WriteError(e, DebugMessages.Error_UpdApp, nameof(OnReceive));
             DependencyService.Get<IDynamicAlertService>().Dismiss();
+        }
+        finally
+        {
+            cursor?.Close();
         }
     }
 }

@@ -40,6 +40,7 @@ internal class DynamicAlertService : IDynamicAlertService
             if (prev != null)
                 ft.Remove(prev);
             ft.DisallowAddToBackStack();
+            ft.Commit();
 
             fragment = DynamicAlertDialogFragment.Instance(currentActivity, message, isMultipleLines);
             fragment.Show(fm, "DynamicAlert_Fragment");
