@@ -85,7 +85,7 @@ public static class SafeNavigation
     {
         // Stops when the navigation stack holds one page or fewer, so the root page is never
         // popped.
-        if (Microsoft.Maui.Controls.Application.Current?.MainPage?.Navigation?.NavigationStack?.Count <= 1)
+        if ((Microsoft.Maui.Controls.Application.Current?.MainPage?.Navigation?.NavigationStack?.Count ?? 0) <= 1)
         {
             return;
         }

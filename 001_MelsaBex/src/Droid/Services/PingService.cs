@@ -44,7 +44,8 @@ public class PingService : IPingService
             return;
 
         _cts = new CancellationTokenSource();
-        Task.Run(() => MonitorLoopAsync(_cts.Token));
+        var token = _cts.Token;
+        Task.Run(() => MonitorLoopAsync(token));
     }
 
     /// <inheritdoc />

@@ -48,7 +48,7 @@ internal class PasswordKeyboardViewModel : ViewModelBase, IDisposable
         get => _EntryText;
         set
         {
-            _EntryText = nameof(AccessPass);
+            _EntryText = value;
             OnPropertyChanged();
         }
     }
