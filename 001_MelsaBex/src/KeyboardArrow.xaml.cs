@@ -108,17 +108,17 @@ public partial class KeyboardArrow : ContentView, IDisposable
 
     /// <summary>
     /// Click handler for the up arrow. The sender is cast with as, so wiring this to a non-Button
-    /// makes aux null and the next line throws.
+    /// makes button null and the next line throws.
     /// </summary>
     public async void ButtonAnt_Clicked(object sender, EventArgs e)
     {
         // The short wait makes the rest run after this handler has returned, on a later turn of
         // the UI thread.
         await Task.Delay(1);
-        Button aux = sender as Button;
+        Button button = sender as Button;
         // The pressed arrow turns light gray and the other goes back to the base color, so at most
         // one arrow is highlighted.
-        aux.BackgroundColor = Colors.LightGray;
+        button.BackgroundColor = Colors.LightGray;
 
         proxBtn.BackgroundColor = Color.FromRgb(51, 187, 187);
     }
@@ -129,8 +129,8 @@ public partial class KeyboardArrow : ContentView, IDisposable
     public async void ButtonProx_Clicked(object sender, EventArgs e)
     {
         await Task.Delay(1);
-        Button aux = sender as Button;
-        aux.BackgroundColor = Colors.LightGray;
+        Button button = sender as Button;
+        button.BackgroundColor = Colors.LightGray;
 
         antBtn.BackgroundColor = Color.FromRgb(51, 187, 187);
     }

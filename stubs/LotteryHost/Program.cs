@@ -1,6 +1,6 @@
 // Stand-in for the back-end lottery host: answers the terminal's ISO 8583 requests and serves the update files.
 /*
-Protocol (fixed here once; the app and this host both follow it; later issues add their transactions)
+Protocol (fixed here once; the app and this host both follow it)
 
   Wire: one request per TCP connection, one reply. [2-byte big-endian length][body], body <= 4096 bytes.
     body = header 60 00 01 00 00 | MTI (2 bytes BCD) | 64-bit bitmap (8 bytes) | fields in ascending order.

@@ -19,13 +19,14 @@ public class BufferSender
     public void SetDefaultBits(isoMessage message, int trnType)
     {
         string strNSUHost;
-        string coin = string.Empty;
+        string version = string.Empty;
 
         // Field 7 uses local device time, not UTC.
         message.setFieldValue(7, DateTime.Now.ToString("MMddHHmmss"));
 
-        if (trnType == 6 || trnType == 1 || trnType == 2 || trnType == 9 || trnType == 15 
-            || trnType == 10 || trnType == 19 || trnType == 11)
+        if (trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPEAT_SALE || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_INIT || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR
+            || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_RESULTS || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_WINNERS
+            || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_FULL_TRANS || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_GENERAL_TRANS || trnType == (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_LEAF)
         {
             message.setFieldValue(12, DateTime.Now.ToString("HHmmss"));
             message.setFieldValue(13, DateTime.Now.ToString("MMdd"));
@@ -33,14 +34,14 @@ public class BufferSender
 
         switch (trnType)
         {
-            case 1:
-            case 9:
-            case 10:
-            case 11:
-            case 12:
-            case 13:
-            case 15:
-            case 19: NSUHOST();break;
+            case (int)frame.TrnTypeEnum.TRN_TYPE_INIT:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_RESULTS:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_FULL_TRANS:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_LEAF:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_SETTLE:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_PARTIAL_RESUME:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_WINNERS:
+            case (int)frame.TrnTypeEnum.TRN_TYPE_REPORT_GENERAL_TRANS: NSUHOST();break;
         }
 
         void NSUHOST()
@@ -63,11 +64,11 @@ public class BufferSender
             message.setFieldValue(41, Shared.frame.config.TerminalId.PadLeft(message.getFieldLength(41), '0'));
         }
 
-        if (trnType == 18)
+        if (trnType == (int)frame.TrnTypeEnum.TRN_TYPE_RELEASE_CASH)
         {
             if (Shared.frame.config.Collector && Shared.frame.config.CashReadSellerCode)
             {
-                // For type 18, collector terminals that read the seller code send the typed seller
+                // For a cash release, collector terminals that read the seller code send the typed seller
                 // text instead of IdentCode.
                 message.setFieldValue(42, ValorCaixaViewModel.vendText.PadLeft(message.getFieldLength(42), '0'));
             }
@@ -84,10 +85,10 @@ public class BufferSender
         //set sn do terminal
         message.setFieldValue(43, DependencyService.Get<IDeviceInfoService>().GetSerialN());
 
-        coin = DependencyService.Get<IDeviceInfoService>().GetVersion().Replace(".", string.Empty);
+        version = DependencyService.Get<IDeviceInfoService>().GetVersion().Replace(".", string.Empty);
         // Version "1.2.3" becomes "123", then "1230", padded to "000001230"; PadLeft never
         // truncates longer values.
-        message.setFieldValue(60, (coin + "0").PadLeft(9, '0'));
+        message.setFieldValue(60, (version + "0").PadLeft(9, '0'));
     }
 
     public bool SuccessfulBit39Message(isoMessage messageRec)

@@ -12,7 +12,7 @@ using MelsaBex.Shared;
 using Java.Lang;
 using SkiaSharp;
 using SkiaSharp.Views.Maui.Controls;
-using SkiaSharp.Views.Maui.Extensions;
+using SkiaSharp.Views.Maui;
 using Exception = System.Exception;
 
 namespace MelsaBex.Droid

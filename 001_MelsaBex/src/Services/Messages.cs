@@ -1,3 +1,4 @@
+using Android.App;
 using MelsaBex.ViewModel;
 using CommunityToolkit.Mvvm.Messaging.Messages;
 
@@ -40,5 +41,16 @@ public class AllowedLots : ValueChangedMessage<RelatoriosButtonsViewModel>
 }
 
 public class DisposeLotVM
+{
+}
+
+/// <summary>
+/// Carries a Result to whoever handles printer-list requests through the toolkit messenger.
+/// </summary>
+public class RequestListPrinters(Result value) : ValueChangedMessage<Result>(value)
+{
+}
+
+public class DisposeLotVm
 {
 }

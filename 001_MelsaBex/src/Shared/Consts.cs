@@ -46,7 +46,7 @@ namespace MelsaBex.Shared
 
         #region consts for ValorModalidadeViewModel.cs
         /// <summary>
-        /// This is the maximum digit count of a typed stake. The keypads pass the same 8 literally.
+        /// This is the maximum digit count of a typed stake, as the stake keypads cap it.
         /// </summary>
         public const int MAX_VALUE_PRICE_LENGTH = 8;
 

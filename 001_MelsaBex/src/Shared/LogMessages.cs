@@ -165,7 +165,7 @@ namespace MelsaBex.Shared
             var currentPage = GetSafeInfo(() => deviceService?.GetCurrentPageName(), "CurrentPage");
 
             // navigation stack info
-            var navigoStack = GetSafeInfo(() => deviceService?.GetNavigationStackInfo(), "NavigationStack");
+            var navigationStack = GetSafeInfo(() => deviceService?.GetNavigationStackInfo(), "NavigationStack");
             // bluetooth status and permission status
             var bluetoothStatus = GetSafeInfo(() => deviceService?.GetBluetoothStatus(), "BluetoothStatus");
             // Bluetooth state and permission are collected separately, so a report can tell a
@@ -187,7 +187,7 @@ namespace MelsaBex.Shared
             sb.AppendLine($"EXCEPTION: {ex.Message}");
             sb.AppendLine("--------------------------------");
             // The navigation stack goes last, after the separator, because it can span many lines.
-            sb.AppendLine($"{navigoStack}");
+            sb.AppendLine($"{navigationStack}");
 
             var logMessage = sb.ToString();
 

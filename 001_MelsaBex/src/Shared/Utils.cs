@@ -46,10 +46,10 @@ public class Utils:ViewModelBase,IDisposable
         public SKBitmap printBmp;
         public SKSurface surface;
         public SKData bmpData;
-        private byte[] ayd;
+        private byte[] surfaceData;
         public static List<FooterModel> footer = new FooterModel().Get();
-        public byte[] SurfaceData { readonly get => ayd;
-            set => ayd = value;
+        public byte[] SurfaceData { readonly get => surfaceData;
+            set => surfaceData = value;
         }
 
         public static string logo =  new LogoModel().GetLogoData();
@@ -72,7 +72,6 @@ public class Utils:ViewModelBase,IDisposable
     /// </summary>
     public static SKTypeface GetNKFont(bool isBold=false)
         {
-            SKTypeface skTypeface=null;
             AssetManager assetManager = Android.App.Application.Context.Assets;
             String fontPath = isBold?"Fonts/NK57BD.ttf":"Fonts/NK57.ttf";
             try{
@@ -81,8 +80,7 @@ public class Utils:ViewModelBase,IDisposable
                 fontStream.CopyTo(memoryStream);
                 memoryStream.Flush();
                 memoryStream.Position = 0;
-                skTypeface =SKTypeface.FromStream(memoryStream);
-                return skTypeface;
+                return SKTypeface.FromStream(memoryStream);
             }
             }
             finally
@@ -138,7 +136,7 @@ public class Utils:ViewModelBase,IDisposable
                     return "whatsapp";
                 }
             }
-            catch (Android.Content.PM.PackageManager.NameNotFoundException blackbox)
+            catch (Android.Content.PM.PackageManager.NameNotFoundException)
             {
                 // With no messenger installed the print button is left as it was, not forced on.
                 wppButton.IsVisible = wppButton.IsEnabled = false;
@@ -171,14 +169,14 @@ public class Utils:ViewModelBase,IDisposable
     }
     public  void DrawLine(SKPaint lineTextPaint,SKColor lineColor ,float width, PVar v)
         {
-            SKPaint greenStroke = new SKPaint
+            SKPaint lineStroke = new SKPaint
             {
                 Style = SKPaintStyle.Stroke,
                 Color = lineColor,
                 StrokeWidth = 5
             };
-            lineTextPaint = greenStroke;
-            using (greenStroke)
+            lineTextPaint = lineStroke;
+            using (lineStroke)
             {
                 //orizontal line
                 v.bitmapCanvas.DrawLine(0, PVar.yIndex, width, PVar.yIndex, lineTextPaint);

@@ -218,8 +218,7 @@ namespace MelsaBex.Shared
 
                     if (trnType == (int)TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR)
                     {
-                        var (messageType_, processCode) = SGetFrameCode(TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR);
-                        messageType = messageType_;
+                        (messageType, var processCode) = SGetFrameCode(TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR);
 
 
                         // After the first round, the last digit of the processing code becomes 1
@@ -402,7 +401,7 @@ namespace MelsaBex.Shared
                             // segment, right-padded with '0' to 32 characters.
                             MessageSend.setFieldValue(11, int.Parse(ReportData.codNsuWinners).ToString("D6"));
                             field56 = $"0{ReportData.codSegField}{ReportData.codSegWinners}";
-                            MessageSend.setFieldValue(56, field56.ToString().PadRight(32, '0').PadLeft(1, '0'));
+                            MessageSend.setFieldValue(56, field56.PadRight(32, '0').PadLeft(1, '0'));
                         }
                         MessageSend.setFieldValue(61, field61);
                         if (!string.IsNullOrEmpty(poule.DataHora))
@@ -428,8 +427,7 @@ namespace MelsaBex.Shared
                 return false;
             }
 
-            var socketConn = new SocketConnection();
-            (MessageRec, status) = await socketConn.SendMessage(MessageSend, trnType);
+            (MessageRec, status) = await new SocketConnection().SendMessage(MessageSend, trnType);
             if (!status)
             {
                 return false;
@@ -611,8 +609,7 @@ namespace MelsaBex.Shared
             {
                 // InitTrnList rebuilds the static list on every call, which also restores it after
                 // Dispose has cleared it.
-                var lstTransactions = InitTrnList();
-                var selcTrn = lstTransactions.Where(x => x.Item1 == trnType).First();
+                var selcTrn = InitTrnList().Where(x => x.Item1 == trnType).First();
                 messageType = selcTrn.Item2;
                 processCode = selcTrn.Item3;
                 LogMessages.WriteInfo(Resources.Strings.DebugMessages.Process_End);
@@ -729,9 +726,7 @@ namespace MelsaBex.Shared
         /// </summary>
         public async Task ForceUpdateTables()
         {
-            var ifp = new InitialCodeViewModel();
-
-            await ifp.CheckCodeExec(true);
+            await new InitialCodeViewModel().CheckCodeExec(true);
 
             var trnType = config.Collector ? TrnTypeEnum.TRN_TYPE_INIT_COLLECTOR : TrnTypeEnum.TRN_TYPE_INIT;
 

@@ -27,7 +27,7 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
 
         LoteriasMod.Children?.Clear();
 
-        var maxColList = GetMaxColList(dados);
+        var maxCol = GetMaxCol(dados);
 
         // Each UpdateLots message rebuilds the buttons from scratch, so the list always matches
         // the latest allowed lotteries. The handler is registered before the view model is
@@ -44,14 +44,14 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
 
             noLotLbl.IsEnabled = noLotLbl.IsVisible = false;
 
-            foreach (LoteriasModel i in message.Value.LoteriasPermitidas)
+            foreach (LoteriasModel loteria in message.Value.LoteriasPermitidas)
             {
                 var newBtnLot = new Button
                 {
                     FontAttributes = FontAttributes.Bold,
-                    Text = i.Desc,
+                    Text = loteria.Desc,
                     Command = message.Value.LoteriaSelect,
-                    CommandParameter = i,
+                    CommandParameter = loteria,
                     BackgroundColor = DorsanorColors.Primary,
                     CornerRadius = 10,
                     HeightRequest = 50,
@@ -60,7 +60,7 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
                     Margin = 5
                 };
 
-                CheckCol(i, newBtnLot, maxColList);
+                CheckCol(loteria, newBtnLot, maxCol);
 
                 // Toggles the highlight between Loteria and Primary to mirror selection; disabled
                 // buttons never raise Clicked.
@@ -73,36 +73,31 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
             }
         });
 
-        var dp_vm = new LoteriaJogoViewModel(dados)
+        BindingContext = new LoteriaJogoViewModel(dados)
         {
             DataAposta = DateTime.Now
         };
-
-        BindingContext = dp_vm;
     }
 
     /// <summary>
     /// Returns the highest placement any bet or voucher on the ticket asks for; with no bets and no
     /// vouchers, Max() throws on the empty list.
     /// </summary>
-    private int GetMaxColList(TempStored dados)
+    private int GetMaxCol(TempStored dados)
     {
-        int tempInt;
         maxPlaceList = new List<int>();
 
         foreach (var jogo in dados.Pule.Jogos)
         {
             // A nonzero ColExt takes the place of ColFin, so ColExt 7 with ColFin 5 counts as 7.
-            tempInt = jogo.SpecialMod.ColExt > 0 ? jogo.SpecialMod.ColExt : jogo.SpecialMod.ColFin;
-            maxPlaceList.Add(tempInt);
+            maxPlaceList.Add(jogo.SpecialMod.ColExt > 0 ? jogo.SpecialMod.ColExt : jogo.SpecialMod.ColFin);
         }
 
         foreach (var jogo in dados.Pule.Jogos)
         {
             foreach (var vale in jogo.Vales)
             {
-                tempInt = vale.ColExt > 0 ? vale.ColExt : vale.ColFin;
-                maxPlaceList.Add(tempInt);
+                maxPlaceList.Add(vale.ColExt > 0 ? vale.ColExt : vale.ColFin);
             }
         }
 
@@ -112,9 +107,9 @@ public partial class LoteriaJogoPage : ContentPage, IDisposable
     /// A lottery whose MaxPlace is below the ticket's highest placement is disabled and greyed out.
     /// With placements 5 and 7, a lottery paying up to 5 gets blocked.
     /// </summary>
-    private void CheckCol(LoteriasModel loteria, Button newBtnLot, int maxColList)
+    private void CheckCol(LoteriasModel loteria, Button newBtnLot, int maxCol)
     {
-        if (loteria.MaxPlace < maxColList)
+        if (loteria.MaxPlace < maxCol)
         {
             newBtnLot.BackgroundColor = DorsanorColors.Cancel;
             newBtnLot.TextColor = DorsanorColors.ToDarkColor(DorsanorColors.Cancel);

@@ -55,13 +55,11 @@ public partial class QrcodePage : ContentPage
                 DependencyService.Get<IQrcodePageService>().HideQrcodePage();
                 if (isReport)
                 {
-                    var viewModelBet = new RelatoriosButtonsViewModel();
-                    await viewModelBet.ScanQRCodeExec(qrCodeResult);
+                    await new RelatoriosButtonsViewModel().ScanQRCodeExec(qrCodeResult);
                 }
                 else
                 {
-                    var viewModelBet = new RepetirPuleViewModel();
-                    await viewModelBet.ScanQRCodeExec(qrCodeResult);
+                    await new RepetirPuleViewModel().ScanQRCodeExec(qrCodeResult);
                 }
             }
             catch (Exception exception)

@@ -40,12 +40,12 @@ public class SelecionarImpressoraPageViewModel
     {
         try
         {
-            var h = new Helper();
+            var helper = new Helper();
             // The model is written to the shared config before Update persists it, so printer
             // setup below reads the new choice.
             frame.config.ModelDevice = modelDevice.Model;
             frame.config.Update(frame.config);
-            await h.ResolvePrinterSelection();
+            await helper.ResolvePrinterSelection();
         }
         catch (Exception ex)
         {

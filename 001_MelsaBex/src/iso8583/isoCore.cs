@@ -47,9 +47,7 @@ namespace iso8583
         /// </summary>
         public string getHeaderHEX()
         {
-            string returnHEX;
-            returnHEX = conv.Bytes2hex(m_headerData, m_headerData.Length, 0);
-            return returnHEX;
+            return conv.Bytes2hex(m_headerData, m_headerData.Length, 0);
         }
 
         public int getHeaderLength()
@@ -170,8 +168,7 @@ namespace iso8583
 
             // The binary string is converted back through hex to bytes, keeping the same byte
             // length.
-            string NewBitmapHEX = conv.Bin2hex(Bitmap);
-            m_bitmapData = conv.Hex2bytes(NewBitmapHEX);
+            m_bitmapData = conv.Hex2bytes(conv.Bin2hex(Bitmap));
             //clean up
             ObjNewBitmap.Clear();
             ObjNewBitmap = null;
@@ -199,8 +196,7 @@ namespace iso8583
 
             Bitmap = ObjNewBitmap.ToString();
 
-            string NewBitmapHEX = conv.Bin2hex(Bitmap);
-            m_bitmapData = conv.Hex2bytes(NewBitmapHEX);
+            m_bitmapData = conv.Hex2bytes(conv.Bin2hex(Bitmap));
             //clean up
             ObjNewBitmap.Clear();
             ObjNewBitmap = null;

@@ -45,9 +45,3 @@ namespace SkiaSharp.Views.Maui.Controls.Hosting
         public static MauiAppBuilder UseSkiaSharp(this MauiAppBuilder builder) => builder;
     }
 }
-
-namespace SkiaSharp.Views.Maui.Extensions
-{
-    // Only gives the namespace a type (JavaInterop.cs imports it).
-    internal static class NamespaceMarker { }
-}

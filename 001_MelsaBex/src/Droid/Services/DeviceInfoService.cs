@@ -282,7 +282,7 @@ internal class DeviceInfoService : IDeviceInfoService
                 
                 // Compatibilidade com Android Pie (API 28+)
                 long versionCode;
-                if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.P)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.P)
                 {
                     versionCode = info.LongVersionCode;
                 }

@@ -28,9 +28,7 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
         LogMessages.WriteInfo(Resources.Strings.DebugMessages.Process_Begin);
 
         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Last_poule.json");
-        var json = File.Exists(path) ? File.ReadAllText(path) : "";
-
-        return json;
+        return File.Exists(path) ? File.ReadAllText(path) : "";
     }
 
     public void SavePoule(string jsonText)
@@ -86,9 +84,9 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                         Dialog.Dismiss();
                         await Dialog.Show(Resources.Strings.DebugMessages.Dialog_DownloadApp);
                         var MyApp = Android.App.Application.Context.ApplicationContext;
-                        var appBytes = await new HttpClient().GetAsync(Preferences.Get("UpdateBaseUrl", "https://updates.example/") + "admaui.apk");
-                        appBytes.EnsureSuccessStatusCode();
-                        var data = await appBytes.Content.ReadAsByteArrayAsync();
+                        var response = await new HttpClient().GetAsync(Preferences.Get("UpdateBaseUrl", "https://updates.example/") + "admaui.apk");
+                        response.EnsureSuccessStatusCode();
+                        var data = await response.Content.ReadAsByteArrayAsync();
                         
                         Dialog.Dismiss();
                         await Dialog.Show(Resources.Strings.DebugMessages.Dialog_Updating);
@@ -98,11 +96,11 @@ internal class FileConfigManager : MelsaBex.Services.IFileConfigManager, IDispos
                         var apkFile = Path.Combine(docsPath, "admaui.apk");
                         string[] filePaths = Directory.GetFiles(docsPath);
 
-                        foreach (var apkFiles in filePaths)
+                        foreach (var filePath in filePaths)
                         {
-                            if (Path.GetExtension(apkFiles) == ".apk")
+                            if (Path.GetExtension(filePath) == ".apk")
                             {
-                                File.Delete(apkFiles);
+                                File.Delete(filePath);
                             }
                         }
                         

@@ -41,7 +41,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
     /// <summary>
     /// Filled by ScaleBmp and disposed in the finally blocks of ProcessWhatsapp and ProcessPrint.
     /// </summary>
-    SKBitmap bmp2;
+    SKBitmap bmpCopy;
     SKBitmap bmpCutted;
     SKRectI rect;
 
@@ -331,7 +331,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
             // nothing here.
             if (typeToSend == "pdf")
             {
-                bmp2?.Dispose();
+                bmpCopy?.Dispose();
 
                 bmpCutted?.Dispose();
 
@@ -346,7 +346,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
             {
                 bmpCutted?.Dispose();
 
-                bmp2?.Dispose();
+                bmpCopy?.Dispose();
             }
         }
     }
@@ -571,7 +571,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
             data?.Dispose(); data = null;
             stream?.Close(); stream?.Dispose(); stream = null;
             bmpAndroid?.Recycle(); bmpAndroid?.Dispose(); bmpAndroid = null;
-            bmp2?.Dispose(); bmp2 = null;
+            bmpCopy?.Dispose(); bmpCopy = null;
             bmpCutted?.Dispose(); bmpCutted = null;
         }
 
@@ -841,7 +841,7 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                     LogMessages.WriteError(e, $"Timeout em {modelDevice}");
                     return false;
                 }
-                catch (System.Exception b)
+                catch (System.Exception e)
                 {
                     // Proteção contra queda brusca do hardware
                     if (bluetoothSocket != null)
@@ -857,13 +857,13 @@ public partial class PrinterService: MelsaBex.Services.IPrinterService, IDisposa
                         bluetoothSocket = null;
                     }
 
-                    if (!IsIgnorablePrinterError(b))
+                    if (!IsIgnorablePrinterError(e))
                     {
-                        LogMessages.ReportPrinterError(b, modelDevice);
+                        LogMessages.ReportPrinterError(e, modelDevice);
                     }
                     else
                     {
-                        LogMessages.WriteError(b, MelsaBex.Resources.Strings.DebugMessages.Error_PreparePrint);
+                        LogMessages.WriteError(e, MelsaBex.Resources.Strings.DebugMessages.Error_PreparePrint);
                     }
                 }
             }

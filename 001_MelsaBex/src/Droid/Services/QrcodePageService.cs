@@ -42,9 +42,9 @@ public class QrcodePageService : IQrcodePageService
             _nativeView = _renderer.View;
 
             _dialog = new Dialog(activity);
-            // Feature 1 is passed as a raw number to RequestWindowFeature before SetContentView,
-            // as Android requires features to be requested before content is set.
-            _dialog.RequestWindowFeature(1);
+            // The no-title feature is requested before SetContentView, as Android requires
+            // features to be requested before content is set.
+            _dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             _dialog.SetCancelable(true); // Permite fechar com botão voltar se quiser
             _dialog.SetCanceledOnTouchOutside(true);
             _dialog.SetContentView(_nativeView);

@@ -12,8 +12,7 @@ namespace MelsaBex.Droid.Services
         public string GetDatabasePath()
         {
             var documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            var databasePath = Path.Combine(documentsPath, "Dorsanor");
-            return databasePath;
+            return Path.Combine(documentsPath, "Dorsanor");
         }
     }
 }

@@ -28,7 +28,7 @@ namespace MelsaBex.Droid.Services
         /// backgroundColor picks a preset: 1 green, 2 grey (default), 3 red; any other value keeps
         /// the default snackbar colour.
         /// </summary>
-        public void SnackbarShow(string message, int backgroundColor = 2, int length = (int)Snackbar.LengthLong)
+        public void SnackbarShow(string message, int backgroundColor = 2, int length = Snackbar.LengthLong)
         {
             activity = Platform.CurrentActivity;
             view = activity.FindViewById(Android.Resource.Id.Content);
@@ -76,8 +76,7 @@ namespace MelsaBex.Droid.Services
             {
                 await Task.Run(() =>
                 {
-                    var caminho = FileSystem.AppDataDirectory;
-                    DeleteDir(caminho);
+                    DeleteDir(FileSystem.AppDataDirectory);
                 });
             }
             catch (Exception ex)

@@ -17,8 +17,7 @@ public static class DorsanorColors
     // Scales luminosity by 0.7: 0.6 becomes 0.42. Repeated calls keep darkening toward black but
     // never reach it.
     var luminosity = baseColor.GetLuminosity() * 0.7f; // reducao da luminosidade para tornar o botao mais escuro
-    var darkerColor = baseColor.WithLuminosity(luminosity);
-    return darkerColor;
+    return baseColor.WithLuminosity(luminosity);
   }
 
 	public static readonly Color Primary = Color.FromArgb("#8ACFF9");

@@ -296,10 +296,7 @@ public class SocketConnection
         if (connected)
         {
 
-          var xml = message.packForTransmission();
-
-
-          byte[] buffer = xml;
+          byte[] buffer = message.packForTransmission();
           try
           {
             _stream = _client.GetStream();

@@ -242,8 +242,7 @@ public partial class NumerosPage : ContentPage, IDisposable
                         }
 
                         fbtn.Text += "." + newText;
-                        var s = fbtn.Text;
-                        var split = s.Split('.');
+                        var split = fbtn.Text.Split('.');
 
                         if (split.Length > int.Parse(vm.DadoJogo.Jogo.Modalidade.MaxGroup))
                         {

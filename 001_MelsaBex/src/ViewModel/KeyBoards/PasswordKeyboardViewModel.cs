@@ -68,16 +68,15 @@ internal class PasswordKeyboardViewModel : ViewModelBase, IDisposable
     {
         if (AccessPass is null)
             return;
-        int index = AccessPass.Length;
-        if (index > 0)
-            AccessPass = AccessPass.Substring(0, index - 1);
+        int length = AccessPass.Length;
+        if (length > 0)
+            AccessPass = AccessPass.Substring(0, length - 1);
     }
 
     private void NumericCommandExec(string number)
     {
         int? length = AccessPass?.Length;
-        int maxLength = MaxLength;
-        if (length.GetValueOrDefault() == maxLength && length.HasValue)
+        if (length.GetValueOrDefault() == MaxLength && length.HasValue)
             return;
         if (AccessPass is null)
         {

@@ -279,9 +279,9 @@ namespace MelsaBex.ViewModel.KeyBoards
                 return;
             }
             sb?.Clear();
-            // The length is capped at 8 digits, matching MAX_VALUE_PRICE_LENGTH.
+            // The length is capped at MAX_VALUE_PRICE_LENGTH digits.
             auxNumber = sb.Append(auxNumber).Append(number).ToString();
-            (auxNumber, ValorJogo) = Helper.VerifyMaxLength(auxNumber, 8);
+            (auxNumber, ValorJogo) = Helper.VerifyMaxLength(auxNumber, Consts.MAX_VALUE_PRICE_LENGTH);
         }
         #endregion
 

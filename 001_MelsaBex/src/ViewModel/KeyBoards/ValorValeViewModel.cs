@@ -245,7 +245,7 @@ namespace MelsaBex.ViewModel.KeyBoards
             // The value is capped at 8 digits.
             auxNumber = sb.Append(auxNumber).Append(number).ToString();
 
-            (auxNumber, ValorVale) = Helper.VerifyMaxLength(auxNumber, 8);
+            (auxNumber, ValorVale) = Helper.VerifyMaxLength(auxNumber, Consts.MAX_VALUE_PRICE_LENGTH);
         }
         #endregion
 

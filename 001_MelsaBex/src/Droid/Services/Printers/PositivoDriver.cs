@@ -90,8 +90,7 @@ public class PositivoDriver
         var task = await Task.WhenAny(_initTask.Task, Task.Delay(5000));
         if (task == _initTask.Task)
         {
-            var success = await _initTask.Task;
-            return success;
+            return await _initTask.Task;
         }
         
         LogMessages.ReportPrinterError(new Exception("Timeout ao conectar no serviço de impressão."), _modelDevice);
@@ -226,7 +225,7 @@ public class PositivoDriver
     private Bitmap? ProcessBitmapSafe(Bitmap original)
     {
         // 1. Redimensiona (Scale)
-        var newHeight = (int)(original.Height * (384f / original.Width));
+        var newHeight = (int)(original.Height * ((float)PRINTER_WIDTH / original.Width));
         var resized = Bitmap.CreateBitmap(PRINTER_WIDTH, newHeight, Bitmap.Config.Argb8888);
         resized.Density = 160;
         
@@ -297,8 +296,8 @@ public class PositivoDriver
 
     class PrinterConnection : Object, IServiceConnection
     {
-        private readonly PositivoDriver _m;
-        public PrinterConnection(PositivoDriver m) => _m = m;
+        private readonly PositivoDriver _driver;
+        public PrinterConnection(PositivoDriver driver) => _driver = driver;
 
         public void OnServiceConnected(ComponentName n, IBinder s)
         {
@@ -307,13 +306,13 @@ public class PositivoDriver
             {
                 // The service is bound only through the com.xcheng path, which sets _isXcheng
                 // before binding.
-                if (_m._isXcheng) _m._printerService = IPrinterServiceStub.AsInterface(s);
-                _m._initTask?.TrySetResult(true);
+                if (_driver._isXcheng) _driver._printerService = IPrinterServiceStub.AsInterface(s);
+                _driver._initTask?.TrySetResult(true);
             }
             catch (Exception ex)
             {
-                LogMessages.ReportPrinterError(ex, _m._modelDevice);
-                _m._initTask?.TrySetResult(false);
+                LogMessages.ReportPrinterError(ex, _driver._modelDevice);
+                _driver._initTask?.TrySetResult(false);
             }
         }
 
@@ -321,8 +320,8 @@ public class PositivoDriver
         {
             Log.Info(TAG, "Serviço Desconectado.");
             // Clearing the service here makes IsReady false, and the next print reconnects.
-            _m._printerService = null;
-            _m._initTask = null;
+            _driver._printerService = null;
+            _driver._initTask = null;
         }
     }
 
