@@ -4,7 +4,7 @@ Protocol (fixed here once; the app and this host both follow it)
 
   Wire: one request per TCP connection, one reply. [2-byte big-endian length][body], body <= 4096 bytes.
     body = header 60 00 01 00 00 | MTI (2 bytes BCD) | 64-bit bitmap (8 bytes) | fields in ascending order.
-    Field table: 001_MelsaBex/src/iso8583/isoFields.cs. n = BCD (2 digits a byte, left nibble 0 when odd),
+    Field table: MelsaBex/src/iso8583/isoFields.cs. n = BCD (2 digits a byte, left nibble 0 when odd),
     ans = Latin-1; LLVAR = 1-byte BCD length, LLLVAR = 2-byte BCD length.
       0 MTI n4 | 3 n6 | 4 n12 | 7 n10 | 11 n6 | 12 n6 | 13 n4 | 14 n6 (yyMMdd) | 38 ans6 | 39 ans2 |
       41 ans8 | 42 ans15 | 43 ans10 | 44 ans..25 LL | 52 ans..25 LL | 56 ans..99 LL |
