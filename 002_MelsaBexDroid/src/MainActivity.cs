@@ -75,8 +75,7 @@ namespace MelsaBex.Droid
                 .WriteTo.AndroidLog()
                 .CreateLogger();
 
-                StrictMode.VmPolicy.Builder b = new StrictMode.VmPolicy.Builder();
-                StrictMode.SetVmPolicy(b.Build());
+                StrictMode.SetVmPolicy(new StrictMode.VmPolicy.Builder().Build());
                 LoadApplication(new App());
 
                 showInstallOption showInstallOption = new showInstallOption();
@@ -88,10 +87,8 @@ namespace MelsaBex.Droid
                 {
 
                     // The light status bar flag needs API 23; it gives dark icons on a light bar.
-                    Activity activity = Xamarin.Essentials.Platform.CurrentActivity;
-
                     //light status bar with dark icons
-                    activity.Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
+                    Xamarin.Essentials.Platform.CurrentActivity.Window.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 }
                 // Instance is set only after setup succeeds; any exception above leaves it null
                 // and is reported.
