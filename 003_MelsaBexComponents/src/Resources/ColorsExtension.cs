@@ -14,8 +14,7 @@ public static class ColorsExtension
     {
         // Scales lightness by 0.7, so a colour at 0.5 luminosity drops to 0.35; hue and saturation
         // stay the same, and black stays black.
-        var luminosity = color.GetLuminosity() * 0.7f;
-        return color.WithLuminosity(luminosity);
+        return color.WithLuminosity(color.GetLuminosity() * 0.7f);
     }
 
     public static readonly Color Primary = Color.FromArgb("#8ACFF9");
