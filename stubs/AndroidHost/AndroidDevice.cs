@@ -35,7 +35,7 @@ public sealed class AndroidDevice : IDisposable
         Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", files);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(files, ".config"));
         Essentials.Install(loop, files, Device.Dir("cache"), Path.Combine(Device.DataDir, "preferences.json"));
-        // This machine's ping target and update server (DESIGN.md §3), unless set already.
+        // This machine's ping target and update server (the LotteryHost), unless set already.
         if (!Preferences.ContainsKey("PingAddress")) Preferences.Set("PingAddress", "127.0.0.1");
         if (!Preferences.ContainsKey("UpdateBaseUrl")) Preferences.Set("UpdateBaseUrl", updateUrl);
 
